@@ -79,7 +79,12 @@ namespace LMView{
 
         public void showBatchData()
         {
-            MessageBox.Show("code update required");
+            DataGridView dataGridView = new DataGridView();
+            dataGridView.Dock = DockStyle.Fill;
+            dataGridView.ReadOnly = true;
+            setDataGridViewControl(dataGridView);
+            dataGridView.DataSource = AnalysisData();
+            frmAnalysis.Controls.Add(dataGridView);
         }
 
         private void setDataGridControl(DataGrid dataGrid, DataGridTableStyle aGridTableStyle)

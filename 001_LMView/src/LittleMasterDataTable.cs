@@ -185,11 +185,11 @@ namespace LMView
         }
 
         /// <summary>
-        /// This overload does not read any data; it always returns a new plain object.
+        /// Reads the first enabled device (device 0).
         /// </summary>
         public object getValueAt(int row, int col)
         {
-            return new object();
+            return getValueAt(0, row, col);
         }
         /// <summary>
         /// The caller must keep row below getDataLength; errors are shown in a message box and null

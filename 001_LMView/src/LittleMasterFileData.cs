@@ -238,7 +238,7 @@ namespace LMView
             catch (Exception e)
             {
                 MessageBox.Show(e.ToString());
-                LMView.Logger.Log("Error during open and read file.");
+                Logger.Log("Error during open and read file.");
             }
             finally
             {
@@ -642,7 +642,7 @@ namespace LMView
                     }
                     catch (Exception exp)
                     {
-                        LMView.Logger.Log("LittleMasterFile@ getTempData() Exception : " + exp.ToString());
+                        Logger.Log("LittleMasterFile@ getTempData() Exception : " + exp.ToString());
                         GeneralUtility.TraceService("ReadFileData.log", "Error on data read no : " + (index + 1).ToString());
                     }
                 }
@@ -774,7 +774,7 @@ namespace LMView
             }
             catch (Exception ex)
             {
-                LMView.Logger.Log("LittleMasterFile@ GetTaggedData() Exception : " + ex.ToString());
+                Logger.Log("LittleMasterFile@ GetTaggedData() Exception : " + ex.ToString());
                 GeneralUtility.TraceService("ReadFileData.log", "Error on tag data read.");
 
 
@@ -839,7 +839,7 @@ namespace LMView
             }
             catch (Exception ex)
             {
-                LMView.Logger.Log("LittleMasterFileData@ LoadTagRemark Error : " + ex.ToString());
+                Logger.Log("LittleMasterFileData@ LoadTagRemark Error : " + ex.ToString());
             }
         }
     }
