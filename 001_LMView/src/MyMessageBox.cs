@@ -36,6 +36,7 @@ namespace LMView
             this.AutoSize = true;
             this.AutoSizeMode = AutoSizeMode.GrowAndShrink;
             this.Padding = new Padding(12);
+            this.MinimumSize = new Size(320, 0);
 
             picIcon = new PictureBox();
             picIcon.Location = new Point(12, 12);
@@ -75,7 +76,8 @@ namespace LMView
         {
             MyMessageBox box = new MyMessageBox(text, caption, SystemIcons.Information);
             box.Show();
-            box.Refresh();
+            box.Activate();
+            Application.DoEvents();
             return box;
         }
     }
