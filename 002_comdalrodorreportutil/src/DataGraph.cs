@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 
-using com.dalrodor.reportutil.helper;
 using com.dalrodor.reportutil;
 
 using GraphicsUtility.CLASS;
@@ -49,7 +48,7 @@ namespace com.dalrodor.reportutil {
 
                 // This image object is built but not placed in the HTML output, which uses only
                 // the saved PNG file.
-                iTextSharp.text.Image reportImage = iTextSharp.text.Image.GetInstance(graphControl.GetImage(), iTextSharp.text.Color.WHITE);
+                iTextSharp.text.Image reportImage = iTextSharp.text.Image.GetInstance((byte[])new ImageConverter().ConvertTo(graphControl.GetImage(), typeof(byte[])));
 
                 // Failures to save are swallowed, so the HTML still points at the image path even
                 // if no file was written there.

@@ -6,7 +6,6 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.draw;
 
-using GraphicsUtil;
 
 namespace com.dalrodor.reportutil
 {

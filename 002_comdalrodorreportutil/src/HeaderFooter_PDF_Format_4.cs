@@ -5,7 +5,6 @@ using iTextSharp;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
-using GraphicsUtil;
 
 namespace com.dalrodor.reportutil
 {

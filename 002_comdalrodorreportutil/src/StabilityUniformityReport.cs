@@ -59,4 +59,19 @@ namespace com.dalrodor.reportutil
             return string.Empty;
         }
     }
+
+    /// <summary>
+    /// PDF form: like the HTML form, it draws nothing and returns an empty string.
+    /// </summary>
+    internal class StabilityUniformityReport_PDF_Format_1 : StabilityUniformityReport
+    {
+        internal override void Generate(Document document)
+        {
+        }
+
+        internal override string Generate()
+        {
+            return string.Empty;
+        }
+    }
 }

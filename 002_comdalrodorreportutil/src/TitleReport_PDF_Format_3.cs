@@ -5,7 +5,6 @@ using iTextSharp.text;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using iTextSharp.text.pdf;
-using GraphUtil;
 
 namespace com.dalrodor.reportutil
 {
