@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 
-using com.dalrodor.reportutil.helper;
 using com.dalrodor.reportutil;
 
 using iTextSharp.text;
