@@ -250,9 +250,9 @@ namespace com.dalrodor.reportutil {
                 int dayOfWeek = -1;
                 int cellColorIndicator = 1;
                 for (int i = 0; i < recordCount; i++) {
-                    // The timestamp is read with the current culture's parsing rules, while
-                    // Format_3 parses it with a fixed format and the invariant culture.
-                    recordDate = new DateTime(DateTime.Parse( CustomDataTable.Rows[i][1].ToString() ).Ticks);
+                    // The timestamp is read in DATE_TIME_FORMAT, as Format_3 reads it; the current
+                    // culture's rules swapped day and month under a month-first culture.
+                    recordDate = DateTime.ParseExact( CustomDataTable.Rows[i][1].ToString(), ReportConstants.DATE_TIME_FORMAT, CultureInfo.InvariantCulture );
 
                     String cellValue = null;
                     Color cellColor = null;
