@@ -33,7 +33,7 @@ namespace com.dalrodor.reportutil
         /// Maps a report type to its concrete class and lets that class choose the PDF or HTML
         /// form. Returns null for a type with no branch here, so callers must check the result.
         /// </summary>
-        internal static ReportTypes GetInstance(ReportConstants.ReportType reportType, ReportConstants.ReportFormat reportFormat)
+        public static ReportTypes GetInstance(ReportConstants.ReportType reportType, ReportConstants.ReportFormat reportFormat)
         {
             if (reportType == ReportConstants.ReportType.DATA_REPORT) return DataReport.GetInstance(reportFormat);
             else if (reportType == ReportConstants.ReportType.DATA_GRAPH) return DataGraph.GetInstance(reportFormat);
