@@ -17,9 +17,10 @@ namespace com.dalrodor.reportutil
     {
         /// <summary>
         /// Channel and row limits used when paging a data table. The portrait limit is the lower of
-        /// the two channel counts.
+        /// the two channel counts. The paged reports set 20 channels per page before each page and
+        /// count their pages before that, so the limit starts at 20 for the count to agree.
         /// </summary>
-        internal static int MAXIMUM_CHANNELS_FOR_PAGE = 24;
+        internal static int MAXIMUM_CHANNELS_FOR_PAGE = 20;
         internal static int MAXIMUM_CHANNELS_FOR_PORTRAIT = 16;
         internal static int MAX_RECORDS_PER_PAGE = 45;
 
