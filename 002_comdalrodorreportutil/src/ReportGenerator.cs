@@ -243,10 +243,10 @@ namespace com.dalrodor.reportutil
         #endregion
 
         /// <summary>
-        /// A page header is drawn in the writer's direct content, so a first page holding only
-        /// its header is not empty, and the first report's new page would leave it blank. This
-        /// takes the header off the first page at Open and puts it back under that page's
-        /// content when the page ends.
+        /// A page header's tables are drawn in the writer's direct content, so a first page
+        /// holding only its header is not empty, and the first report's new page would leave it
+        /// blank. This takes the header off the first page at Open and puts it back under that
+        /// page's content when the page ends.
         /// </summary>
         private class FirstPageHeader : PdfPageEventHelper
         {
@@ -254,8 +254,10 @@ namespace com.dalrodor.reportutil
 
             internal FirstPageHeader(PdfWriter writer)
             {
-                headerContent = writer.DirectContent.Duplicate;
+                headerContent = writer.DirectContentUnder.Duplicate;
+                headerContent.Add(writer.DirectContentUnder);
                 headerContent.Add(writer.DirectContent);
+                writer.DirectContentUnder.Reset();
                 writer.DirectContent.Reset();
             }
 
