@@ -110,6 +110,9 @@ namespace com.dalrodor.reportutil
             List<KeyValuePair<Stage, ReportTypes>> lstReports = getReports(reportFormat, null);
             Header_Footer headerFooter = Header_Footer.GetInstance(ReportConstants.ReportFormat.PDF);
             TitleReport titleReport = ReportInputs.IsTittlePageSkip ? null : TitleReport.GetInstance(ReportConstants.ReportFormat.PDF);
+            // A header set before Open is on the first page, so it is set there only when no
+            // title page comes first.
+            bool bHeaderOnFirstPage = headerFooter != null && titleReport == null && lstReports.Count > 0;
 
             float[] margins = ReportConstants.PORTRAIT_PAGE_MARGINS;
             Rectangle pageSize = PageSize.A4;
@@ -132,13 +135,11 @@ namespace com.dalrodor.reportutil
                     headerFooter.Footer = Footer;
                     headerFooter.IsFixedFooter = IsFixedFooter;
                     headerFooter.ReportInputs = ReportInputs;
-                    // A header set before Open is on the first page, so it is set there only
-                    // when no title page comes first.
-                    if (titleReport == null && lstReports.Count > 0) setHeaderFooter(headerFooter, lstReports[0], document);
+                    if (bHeaderOnFirstPage) setHeaderFooter(headerFooter, lstReports[0], document);
                 }
 
                 document.Open();
-                if (headerFooter != null && titleReport == null && lstReports.Count > 0) writer.PageEvent = new FirstPageHeader(writer);
+                if (bHeaderOnFirstPage) writer.PageEvent = new FirstPageHeader(writer);
                 if (titleReport != null)
                 {
                     setInputs(titleReport, reportFormat);
@@ -147,7 +148,7 @@ namespace com.dalrodor.reportutil
 
                 foreach (KeyValuePair<Stage, ReportTypes> stageReport in lstReports)
                 {
-                    // Each report starts a new page, which takes the header set here.
+                    // The report's next new page takes the header set here.
                     if (headerFooter != null) setHeaderFooter(headerFooter, stageReport, document);
                     stageReport.Value.Generate(document);
                 }
