@@ -110,6 +110,15 @@ namespace com.dalrodor.modbus.util
         }
 
         /// <summary>
+        /// Makes the plugged-in logger report another identity, as a logger of another model or
+        /// firmware would. Only tests call it; the program never does.
+        /// </summary>
+        public void setIdentification(DeviceIdentification identification)
+        {
+            arrLoggers[iLogger].Identification = identification;
+        }
+
+        /// <summary>
         /// Unplugs the logger; the next GetMEIInfo connects the other one.
         /// </summary>
         public void closeCommPort()
@@ -153,8 +162,6 @@ namespace com.dalrodor.modbus.util
         {
             public DeviceIdentification Identification;
             private TimeSpan tsClockOffset = TimeSpan.Zero;
-            // The log holds no reading from before the batch configuration was written.
-            private DateTime dtLogStart = DateTime.MinValue;
             private byte[] arrBatchConfiguration = new byte[BATCH_CONFIGURATION_SIZE];
             private byte[] arrScaleAndOffset;
             private readonly byte[] arrFactoryCalibration = words(0, 1000, 0, 1000);
@@ -277,7 +284,6 @@ namespace com.dalrodor.modbus.util
                         byte[] config = new byte[BATCH_CONFIGURATION_SIZE];
                         Buffer.BlockCopy(data, 0, config, 0, Math.Min(data.Length, config.Length));
                         arrBatchConfiguration = config;
-                        dtLogStart = getNow();
                         break;
                     case STOP_BATCH_ADDRESS:
                         DateTime now = getNow();
@@ -288,7 +294,6 @@ namespace com.dalrodor.modbus.util
                         arrScaleAndOffset = (byte[])arrFactoryCalibration.Clone();
                         DateTime dtNow = getNow();
                         setConfiguration("", "", dtNow, dtNow, 60, 50, 40, -20);
-                        dtLogStart = dtNow;
                         break;
                 }
             }
@@ -311,9 +316,8 @@ namespace com.dalrodor.modbus.util
             }
 
             /// <summary>
-            /// The readings of the batch so far: at the interval from the start, since the batch was
-            /// configured, up to the stop time or the clock, whichever is first, and no more than the
-            /// memory holds.
+            /// The readings of the batch so far: from the start at the interval, up to the stop time
+            /// or the clock, whichever is first, and no more than the memory holds.
             /// </summary>
             private List<KeyValuePair<DateTime, double>> getReadings()
             {
@@ -323,8 +327,6 @@ namespace com.dalrodor.modbus.util
                 DateTime now = getNow();
                 DateTime end = stop < now ? stop : now;
                 int interval = getShort(arrBatchConfiguration, 36);
-                if (dtLogStart > start && interval > 0)
-                    start = start.AddSeconds(Math.Ceiling((dtLogStart - start).TotalSeconds / interval) * interval);
                 for (DateTime dt = start; dt <= end && interval > 0 && lstReadings.Count < MEMORY_ENTRIES; dt = dt.AddSeconds(interval))
                     lstReadings.Add(new KeyValuePair<DateTime, double>(dt, sensor(dt)));
                 return lstReadings;

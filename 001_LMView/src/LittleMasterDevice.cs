@@ -1301,7 +1301,9 @@ namespace LMView
                         GeneralUtility.TraceService("DownloadData.log", rawDataValues);
 
                         // A chunk of all 0xFF bytes marks the end of logged data. It is trimmed,
-                        // nothing from it is written, and the loop stops.
+                        // nothing from it is written, and the loop stops. A chunk that ends in
+                        // 0xFF words holds the end of the data: only the data before them is
+                        // written, so the end marker follows the last entry.
                         if (IsDataCompleted(rawData)) //checking data is null or not  
                         {
                             byte[] rawData2 = ProcessForNullData(rawData);
@@ -1310,7 +1312,10 @@ namespace LMView
                         }
                         else
                         {
-                            f.write(rawData);
+                            byte[] rawData2 = ProcessForNullData(rawData);
+                            if (rawData2.Length < rawData.Length)
+                                noDataValues = 0;
+                            f.write(rawData2);
                         }
                         noDataValues = noDataValues - noToRead;       
                         incrementer = incrementer + noToRead;         
@@ -1403,17 +1408,17 @@ namespace LMView
 
 
         /// <summary>
-        /// Scans in 4-byte steps for the first run of all 0xFF and keeps the bytes before it. The
-        /// only caller passes an all-0xFF chunk, which matches at position 0, so the result is
-        /// empty.
+        /// Scans in 2-byte steps for the first run of 0xFF that lasts to the end and keeps the bytes
+        /// before it; a chunk with no such run is kept whole, and an all-0xFF chunk gives an empty
+        /// result.
         /// </summary>
         private byte[] ProcessForNullData(byte[] dataArr)
         {
-            int i = 0;
-            for (int j = 0; j < dataArr.Length; j += 4)
+            int i = dataArr.Length;
+            for (int j = 0; j < dataArr.Length; j += 2)
             {
-                byte[] arr = new byte[dataArr.Length];
-                Array.Copy(dataArr, j, arr, 0, dataArr.Length);
+                byte[] arr = new byte[dataArr.Length - j];
+                Array.Copy(dataArr, j, arr, 0, arr.Length);
                 byte byteValidator = 255;
 
                 bool res = arr.All(x => x == byteValidator);
