@@ -30,6 +30,9 @@ namespace LMView.Common
             mnuDevice.DropDownItems.Add(new ToolStripMenuItem("Download and &Append...", null, mnuDownloadAppend_Click));
             mnuDevice.DropDownItems.Add(new ToolStripMenuItem("Sto&p Batch", null, mnuStopBatch_Click));
             mnuDevice.DropDownItems.Add(new ToolStripMenuItem("&Restore Factory Settings", null, mnuRestoreFactorySettings_Click));
+            mnuDevice.DropDownItems.Add(new ToolStripMenuItem("&Calibration...", null, (s, e) => showDeviceDialog("Calibration", () => new Calibration(littleMasterDevice))));
+            mnuDevice.DropDownItems.Add(new ToolStripMenuItem("&Ramp Test", null, mnuRampTest_Click));
+            mnuDevice.DropDownItems.Add(new ToolStripMenuItem("Acceptance Chec&k...", null, (s, e) => showDeviceDialog("Acceptance check", () => new AcceptanceCheck(littleMasterDevice))));
             mnuDevice.DropDownItems.Add(new ToolStripMenuItem("&Disconnect", null, mnuDisconnect_Click));
             menuStrip.Items.Add(mnuDevice);
 
@@ -177,6 +180,34 @@ namespace LMView.Common
             catch (Exception ex)
             {
                 showDeviceError("Restore factory settings", ex);
+            }
+        }
+
+        /// <summary>
+        /// Shows a dialog on the connected logger; a failure to read what it shows is told.
+        /// </summary>
+        private void showDeviceDialog(string sAction, Func<Form> newDialog)
+        {
+            try
+            {
+                using (Form frmDialog = newDialog())
+                    frmDialog.ShowDialog(this);
+            }
+            catch (Exception ex)
+            {
+                showDeviceError(sAction, ex);
+            }
+        }
+
+        private void mnuRampTest_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                MyMessageBox.ShowBox(littleMasterDevice.RampTest(), "Ramp Test", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                showDeviceError("Ramp test", ex);
             }
         }
 
