@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using GraphicsUtility.UI;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
+using com.dalrodor.reportutil;
 using LMView.Class;
 using ListItem = iTextSharp.text.ListItem;
 using Color = iTextSharp.text.Color;
@@ -705,8 +706,8 @@ namespace LMView
 				objZedGraph.Height = height;
 				objZedGraph.Width = width;
 
-				// Transparent pixels in the image are drawn as white on the page.
-				iTextSharp.text.Image jpeg = iTextSharp.text.Image.GetInstance(objZedGraph.GetImage(), Color.WHITE);
+				// The graph goes in as PNG bytes: the iTextSharp port reads no System.Drawing image.
+				iTextSharp.text.Image jpeg = iTextSharp.text.Image.GetInstance((byte[])new ImageConverter().ConvertTo(objZedGraph.GetImage(), typeof(byte[])));
 
 				Chapter firstChapter = new Chapter("", 1);
 
