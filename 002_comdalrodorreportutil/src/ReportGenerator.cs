@@ -53,7 +53,9 @@ namespace com.dalrodor.reportutil
 
         /// <summary>
         /// The custom report's table as shown; a row whose column 0 is "TAG" is shaded. A report
-        /// named "Data with Tags" reads column 1 as the time and pages the other columns.
+        /// named "Data with Tags" reads column 1 as the time and pages the other columns. A
+        /// report given a table of its own (ReportTypes.CustomDataTable) keeps it, so one PDF
+        /// can hold several custom tables.
         /// </summary>
         public DataTable CustomDataTable { get; set; }
 
@@ -213,7 +215,7 @@ namespace com.dalrodor.reportutil
                     report.BatchDataTable = stage.BatchDataTable;
                     report.ChannelDataTable = ChannelDataTable;
                     report.AlarmDataTable = AlarmDataTable;
-                    report.CustomDataTable = CustomDataTable;
+                    if (report.CustomDataTable == null) report.CustomDataTable = CustomDataTable;
                     report.MarkerDataTable = MarkerDataTable;
                     report.AnnotationDataTable = AnnotationDataTable;
                     report.ReportImagePath = sImagePath;
