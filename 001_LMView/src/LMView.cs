@@ -82,6 +82,10 @@ namespace LMView
             mnuView.DropDownItems.Add(fileItem(new ToolStripMenuItem("A&nalysis...", null, mnuAnalysis_Click)));
             menuStrip.Items.Insert(0, mnuFile);
             menuStrip.Items.Insert(1, mnuView);
+            ToolStripMenuItem mnuReport = new ToolStripMenuItem("&Report");
+            mnuReport.DropDownItems.Add(fileItem(new ToolStripMenuItem("&Generate PDF Report...", null, mnuGeneratePDFReport_Click)));
+            mnuReport.DropDownItems.Add(fileItem(new ToolStripMenuItem("&Summary PDF...", null, mnuSummaryPDF_Click)));
+            menuStrip.Items.Insert(2, mnuReport);
 
             FlowLayoutPanel pnlWindow = new FlowLayoutPanel();
             pnlWindow.Dock = DockStyle.Top;
@@ -472,6 +476,54 @@ namespace LMView
             saveFileDialog.Filter = "CSV File|*.csv";
             if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
                 new LittleMasterTableGridView().exportToCSV(batchDataTable, littleMasterDataTable, minMaxDataTable, activationEnergy, saveFileDialog.FileName);
+        }
+
+        private void mnuGeneratePDFReport_Click(object sender, EventArgs e)
+        {
+            using (PDFReport frmPDFReport = new PDFReport(this))
+                frmPDFReport.ShowDialog(this);
+        }
+
+        /// <summary>
+        /// The summary PDF of the first device: title page, daily summary and graph.
+        /// </summary>
+        private void mnuSummaryPDF_Click(object sender, EventArgs e)
+        {
+            SaveFileDialog saveFileDialog = new SaveFileDialog();
+            saveFileDialog.Title = "Summary PDF";
+            saveFileDialog.Filter = "PDF File|*.pdf";
+            if (saveFileDialog.ShowDialog(this) != DialogResult.OK)
+                return;
+            try
+            {
+                Class.ReportInfo objReportInfo = getReportInfo();
+                objReportInfo.ReportPath = saveFileDialog.FileName;
+                objReportInfo.ReportTittle = "Summary Report";
+                new PDFReport(objReportInfo).GenerateReport();
+            }
+            catch (Exception ex)
+            {
+                // Under Mono, opening the finished PDF with its viewer throws.
+                Logger.Log("LMView @ mnuSummaryPDF_Click Exception : " + ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// What the PDF reports are made from: the first device with its date-time format, the
+        /// batch information rows, the graph's table and alarm limits, and the activation energy.
+        /// </summary>
+        internal Class.ReportInfo getReportInfo()
+        {
+            Class.ReportInfo objReportInfo = new Class.ReportInfo();
+            objReportInfo.LMDevice = littleMasterFileData.getEnableLMDevices()[0];
+            objReportInfo.DateTimeFormat = littleMasterDataTable.DateTimeFormat;
+            objReportInfo.BatchInfo = new Dictionary<string, string>();
+            foreach (DataRow row in batchDataTable.Rows)
+                objReportInfo.BatchInfo[row[0].ToString()] = row[1].ToString();
+            objReportInfo.CombineDataTable = combineDataTable;
+            objReportInfo.AlarmDataTable = alarmDataTable;
+            objReportInfo.ActivationEnergy = activationEnergy;
+            return objReportInfo;
         }
 
         public DataTable littleMasterTable()
