@@ -48,6 +48,33 @@ namespace LMView.Tests
         }
 
         /// <summary>
+        /// Runs the action; when a modal form that matches shows, hands it to onShown, which must
+        /// close it.
+        /// </summary>
+        public static void onModalForm(Func<Form, bool> match, Action<Form> onShown, Action action)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && match(f));
+                if (form == null)
+                    return;
+                timer.Stop();
+                onShown(form);
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        /// <summary>
         /// Connects the stand-in logger and downloads its batch into the file, or after the batches
         /// already in it. Returns the device.
         /// </summary>

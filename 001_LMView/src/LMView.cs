@@ -26,22 +26,22 @@ namespace LMView
         private const int REMARKS = 8;
 
         private string sStartFileName;
-        private LittleMasterFileData littleMasterFileData = null;
-        private LittleMasterDataTable littleMasterDataTable = null;
-        private TagDataTable tagDataTable = null;
-        private MinMaxDataTable minMaxDataTable = null;
-        private AlarmDataTable alarmDataTable = null;
-        private MKTDataTable mktDataTable = null;
-        private DataTable batchDataTable = null;
-        private DataTable combineDataTable = null;
-        private LineChart lineChart = null;
-        private double activationEnergy = 83.144;
+        internal LittleMasterFileData littleMasterFileData = null;
+        internal LittleMasterDataTable littleMasterDataTable = null;
+        internal TagDataTable tagDataTable = null;
+        internal MinMaxDataTable minMaxDataTable = null;
+        internal AlarmDataTable alarmDataTable = null;
+        internal MKTDataTable mktDataTable = null;
+        internal DataTable batchDataTable = null;
+        internal DataTable combineDataTable = null;
+        internal LineChart lineChart = null;
+        internal double activationEnergy = 83.144;
 
         private DataGridView grdBatch, grdReadings, grdTags, grdMinMax, grdAlarm, grdMKT;
-        private DateTimePicker dtpFrom, dtpTo;
+        internal DateTimePicker dtpFrom, dtpTo;
         private TextBox txtActivationEnergy;
         private TabPage tabGraph;
-        private ZedGraphControl zedGraph;
+        internal ZedGraphControl zedGraph;
         private ToolStripMenuItem mnuAlarmBands;
         private List<object> lstFileItems = new List<object>();
 
