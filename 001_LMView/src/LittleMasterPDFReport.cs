@@ -15,8 +15,9 @@ namespace LMView
     /// The "Generate PDF Report" dialog's report, written by the report library's ReportGenerator
     /// in template FORMAT_3, whose title page carries the calibration certificate: the title page
     /// (title, company, summary, batch details, the first device with its calibration when
-    /// given), the min/max table, then the readings, with "Page n of N" on every page and, with
-    /// Edit Footer, the reviewer and approver in every page's footer. The template has no PDF
+    /// given), the min/max table, then the readings, under a header naming the company, batch and
+    /// device, with "Page n of N" on every page and, with Edit Footer, the reviewer and approver
+    /// in every page's footer. The template has no PDF
     /// graph: with Import Graph the main window's chart is saved as PNG at the chart path.
     /// </summary>
     public class LittleMasterPDFReport
@@ -223,6 +224,12 @@ namespace LMView
             objBatchInfo.BatchStopTime = dtLast.Ticks;
             objBatchInfo.StoreInterval = lmDevice.BatchConfiguration.getInterval();
             objBatchInfo.BatchName = lmDevice.BatchConfiguration.getBatchName();
+
+            // Each page's header: the report's name over the company, batch and device.
+            objReportGenerator.HeaderType = ReportConstants.HeaderType.CUSTOM;
+            objReportGenerator.HeaderFields.Add(new HeaderField().Name("Company").Value(objReportGenerator.ReportInputs.CompanyName));
+            objReportGenerator.HeaderFields.Add(new HeaderField().Name("Batch Name").Value(objBatchInfo.BatchName.Trim()));
+            objReportGenerator.HeaderFields.Add(new HeaderField().Name("Serial No.").Value(lmDevice.SerialNumber));
 
             if (bEditFooter)
                 objReportGenerator.Footer = "Reviewed By : " + sReviewedBy + "   Date : " + dtReviewedDate.ToString(ReportConstants.DATE_STAMP_FORMAT, CultureInfo.InvariantCulture) +
