@@ -9,7 +9,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 using com.dalrodor.reportutil;
-using iTextSharp.text.pdf;
 using Xunit;
 
 namespace LMView.Tests
@@ -361,7 +360,7 @@ namespace LMView.Tests
             selectAllChannels(generator);
             string sPath = Path.Combine(sFolder, Guid.NewGuid().ToString("N") + ".pdf");
             generator.GeneratePDF(sPath);
-            return readPdf(sPath).Select(page => bMarkBold ? page : page.Replace("*", "")).ToList();
+            return TestSupport.readPdf(sPath).Select(page => bMarkBold ? page : page.Replace("*", "")).ToList();
         }
 
         private string writeHtml(ReportGenerator generator)
@@ -383,45 +382,6 @@ namespace LMView.Tests
             Assert.Contains("<img src=\"" + sImage + "\"", html);
             byte[] png = File.ReadAllBytes(Path.Combine(sFolder, "page", sImage));
             Assert.Equal("PNG", Encoding.ASCII.GetString(png, 1, 3));
-        }
-
-        private static List<string> readPdf(string sPath)
-        {
-            List<string> pages = new List<string>();
-            PdfReader reader = new PdfReader(sPath);
-            for (int page = 1; page <= reader.NumberOfPages; page++)
-            {
-                PdfDictionary resources = reader.GetPageN(page).GetAsDict(PdfName.Resources);
-                StringBuilder text = new StringBuilder(readRuns(reader.GetPageContent(page), resources)).Append("#");
-                PdfDictionary forms = resources.GetAsDict(PdfName.Xobject);
-                foreach (PdfName name in forms == null ? new PdfName[0] : forms.Keys.ToArray())
-                {
-                    PrStream form = (PrStream)PdfReader.GetPdfObject(forms.Get(name));
-                    if (PdfName.Form.Equals(form.Get(PdfName.Subtype)))
-                        text.Append(readRuns(PdfReader.GetStreamBytes(form), form.GetAsDict(PdfName.Resources) ?? resources));
-                }
-                pages.Add(text.ToString());
-            }
-            reader.Close();
-            return pages;
-        }
-
-        private static string readRuns(byte[] content, PdfDictionary resources)
-        {
-            PdfDictionary fonts = resources?.GetAsDict(PdfName.Font);
-            StringBuilder runs = new StringBuilder("|");
-            bool bBold = false;
-            foreach (Match token in Regex.Matches(Encoding.GetEncoding("ISO-8859-1").GetString(content), @"/(?<font>[^\s/]+)\s+[-\d.]+\s+Tf|\((?<text>(?:\\.|[^\\)])*)\)\s*Tj"))
-            {
-                if (token.Groups["font"].Success)
-                    bBold = fonts != null && fonts.GetAsDict(new PdfName(token.Groups["font"].Value)).Get(PdfName.Basefont).ToString().Contains("Bold");
-                else
-                {
-                    string run = Regex.Replace(token.Groups["text"].Value, @"\\(.)", "$1");
-                    runs.Append(bBold ? "*" + run + "*" : run).Append("|");
-                }
-            }
-            return runs.ToString();
         }
 
         /// <summary>

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using iTextSharp.text.pdf;
 using Xunit;
 
 // The program's forms share one display and its static settings: tests run one at a time.
@@ -12,9 +14,9 @@ using Xunit;
 namespace LMView.Tests
 {
     /// <summary>
-    /// What the tests share: modal boxes closed from the test, and logger files made with the
+    /// What the tests share: modal boxes closed from the test, logger files made with the
     /// program's own writers (a download from the stand-in logger, or LittleMasterFile with the
-    /// layout the download writes).
+    /// layout the download writes), and PDFs read back as text.
     /// </summary>
     internal static class TestSupport
     {
@@ -144,6 +146,49 @@ namespace LMView.Tests
             ms.Write(Enumerable.Repeat((byte)0xFF, 2 * Constants.FileEndMarkerCount).ToArray(), 0, 2 * Constants.FileEndMarkerCount);
             f.write(ms.ToArray());
             f.close();
+        }
+
+        /// <summary>
+        /// A PDF read back as one string per page: "|"-separated text runs, a run in a bold font as
+        /// *run*, and after "#" the runs of the forms the page draws (the N of "Page n of N" is one).
+        /// </summary>
+        public static List<string> readPdf(string sPath)
+        {
+            List<string> pages = new List<string>();
+            PdfReader reader = new PdfReader(sPath);
+            for (int page = 1; page <= reader.NumberOfPages; page++)
+            {
+                PdfDictionary resources = reader.GetPageN(page).GetAsDict(PdfName.Resources);
+                StringBuilder text = new StringBuilder(readRuns(reader.GetPageContent(page), resources)).Append("#");
+                PdfDictionary forms = resources.GetAsDict(PdfName.Xobject);
+                foreach (PdfName name in forms == null ? new PdfName[0] : forms.Keys.ToArray())
+                {
+                    PrStream form = (PrStream)PdfReader.GetPdfObject(forms.Get(name));
+                    if (PdfName.Form.Equals(form.Get(PdfName.Subtype)))
+                        text.Append(readRuns(PdfReader.GetStreamBytes(form), form.GetAsDict(PdfName.Resources) ?? resources));
+                }
+                pages.Add(text.ToString());
+            }
+            reader.Close();
+            return pages;
+        }
+
+        private static string readRuns(byte[] content, PdfDictionary resources)
+        {
+            PdfDictionary fonts = resources?.GetAsDict(PdfName.Font);
+            StringBuilder runs = new StringBuilder("|");
+            bool bBold = false;
+            foreach (Match token in Regex.Matches(Encoding.GetEncoding("ISO-8859-1").GetString(content), @"/(?<font>[^\s/]+)\s+[-\d.]+\s+Tf|\((?<text>(?:\\.|[^\\)])*)\)\s*Tj"))
+            {
+                if (token.Groups["font"].Success)
+                    bBold = fonts != null && fonts.GetAsDict(new PdfName(token.Groups["font"].Value)).Get(PdfName.Basefont).ToString().Contains("Bold");
+                else
+                {
+                    string run = Regex.Replace(token.Groups["text"].Value, @"\\(.)", "$1");
+                    runs.Append(bBold ? "*" + run + "*" : run).Append("|");
+                }
+            }
+            return runs.ToString();
         }
     }
 }
