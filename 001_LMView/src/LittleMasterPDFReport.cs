@@ -178,7 +178,7 @@ namespace LMView
         /// </summary>
         public void print()
         {
-            Class.ReportInfo objReportInfo = lmView.getReportInfo();
+            ReportInfo objReportInfo = lmView.getReportInfo();
             LMDevice lmDevice = objReportInfo.LMDevice;
 
             // The library reads times in its own format: the stage's readings (time, values) and
@@ -202,8 +202,8 @@ namespace LMView
                 dtBatch.Rows.Add(new object[] { sTime }.Concat(arrValues).ToArray());
                 dtReadings.Rows.Add(new object[] { row[1], sTime }.Concat(arrValues).ToArray());
             }
-            DateTime dtFirst = lstTimes.Count > 0 ? lstTimes[0] : DateTime.Now;
-            DateTime dtLast = lstTimes.Count > 0 ? lstTimes[lstTimes.Count - 1] : dtFirst;
+            DateTime dtFirst = lstTimes[0];
+            DateTime dtLast = lstTimes[lstTimes.Count - 1];
 
             objDeviceInfo.SerialNumber = lmDevice.SerialNumber;
             objDeviceInfo.ProductCode = lmDevice.ProductCode;
