@@ -8,55 +8,41 @@ namespace LMView
     /// The batch set-up dialog. Its fields are bound to clsSetUpBatchOnLM, and OK sends them to the
     /// logger through configureBatch.
     /// </summary>
-    public class BatchSetUp : Form
+    public class BatchSetUp : DeviceDialog
     {
         private clsSetUpBatchOnLM objSetUpBatch;
-        private int iTop = 12;
 
-        public BatchSetUp(clsSetUpBatchOnLM setUpBatch)
+        public BatchSetUp(clsSetUpBatchOnLM setUpBatch) : base("Set Up Batch", null)
         {
             objSetUpBatch = setUpBatch;
-            this.Text = "Set Up Batch";
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.MinimizeBox = false;
-            this.MaximizeBox = false;
-            this.ClientSize = new Size(400, 470);
-
-            addField("Batch Name", new TextBox(), "Text", "batchNameField_");
-            addField("Operator Name", new TextBox(), "Text", "operatorNameField_");
-            addField("Device Date and Time", newDateTimePicker(), "Value", "currentDateField_");
-            addField("Start Date and Time", newDateTimePicker(), "Value", "startDateField_");
-            addField("Stop Date and Time", newDateTimePicker(), "Value", "stopDateField_");
+            bindField("Batch Name", new TextBox(), "Text", "batchNameField_");
+            bindField("Operator Name", new TextBox(), "Text", "operatorNameField_");
+            bindField("Device Date and Time", newDateTimePicker(), "Value", "currentDateField_");
+            bindField("Start Date and Time", newDateTimePicker(), "Value", "startDateField_");
+            bindField("Stop Date and Time", newDateTimePicker(), "Value", "stopDateField_");
             TextBox txtInterval = new TextBox();
             txtInterval.ReadOnly = true;
-            addField("Interval (ms)", txtInterval, "Text", "intervalField_");
-            addField("Alarm Temp 1", new TextBox(), "Text", "alarmTemp1Field_");
-            addField("Alarm Temp 2", new TextBox(), "Text", "alarmTemp2Field_");
-            addField("Alarm Temp 3", new TextBox(), "Text", "alarmTemp3Field_");
-            addField("Alarm Delay 1 (minutes)", newDelay(), "Value", "alarmDelay1Field_");
-            addField("Alarm Delay 2 (minutes)", newDelay(), "Value", "alarmDelay2Field_");
-            addField("Alarm Delay 3 (minutes)", newDelay(), "Value", "alarmDelay3Field_");
+            bindField("Interval (ms)", txtInterval, "Text", "intervalField_");
+            bindField("Alarm Temp 1", new TextBox(), "Text", "alarmTemp1Field_");
+            bindField("Alarm Temp 2", new TextBox(), "Text", "alarmTemp2Field_");
+            bindField("Alarm Temp 3", new TextBox(), "Text", "alarmTemp3Field_");
+            bindField("Alarm Delay 1 (minutes)", newDelay(), "Value", "alarmDelay1Field_");
+            bindField("Alarm Delay 2 (minutes)", newDelay(), "Value", "alarmDelay2Field_");
+            bindField("Alarm Delay 3 (minutes)", newDelay(), "Value", "alarmDelay3Field_");
             ComboBox cmbUnit = new ComboBox();
             cmbUnit.DropDownStyle = ComboBoxStyle.DropDownList;
             cmbUnit.Items.AddRange(new object[] { 'C', 'F' });
-            addField("Unit", cmbUnit, "SelectedItem", "tempUnit_");
+            bindField("Unit", cmbUnit, "SelectedItem", "tempUnit_");
             CheckBox chkDisplay = new CheckBox();
             chkDisplay.Text = "Display permanently on";
-            addField("", chkDisplay, "Checked", "DisplayPermenantOn");
+            bindField("", chkDisplay, "Checked", "DisplayPermenantOn");
 
-            Button btnOK = new Button();
-            btnOK.Text = "OK";
-            btnOK.Location = new Point(200, iTop + 8);
-            btnOK.Click += btnOK_Click;
-            Button btnCancel = new Button();
-            btnCancel.Text = "Cancel";
-            btnCancel.Location = new Point(290, iTop + 8);
+            Button btnOK = addButton("OK", 250, btnOK_Click);
+            Button btnCancel = addButton("Cancel", 340, null);
             btnCancel.DialogResult = DialogResult.Cancel;
-            this.Controls.Add(btnOK);
-            this.Controls.Add(btnCancel);
             this.AcceptButton = btnOK;
             this.CancelButton = btnCancel;
+            this.ClientSize = new Size(450, iTop + 44);
         }
 
         private DateTimePicker newDateTimePicker()
@@ -74,18 +60,13 @@ namespace LMView
             return delay;
         }
 
-        private void addField(string sLabel, Control control, string sProperty, string sField)
+        /// <summary>
+        /// Adds the field and binds its property to the clsSetUpBatchOnLM field of that name.
+        /// </summary>
+        private void bindField(string sLabel, Control control, string sProperty, string sField)
         {
-            Label label = new Label();
-            label.Text = sLabel;
-            label.Location = new Point(12, iTop + 3);
-            label.AutoSize = true;
-            control.Location = new Point(200, iTop);
-            control.Width = 180;
+            addField(sLabel, sField, control).Width = 180;
             control.DataBindings.Add(sProperty, objSetUpBatch, sField, true, DataSourceUpdateMode.OnPropertyChanged);
-            this.Controls.Add(label);
-            this.Controls.Add(control);
-            iTop += 30;
         }
 
         private void btnOK_Click(object sender, EventArgs e)
@@ -99,9 +80,8 @@ namespace LMView
             {
                 // configureBatch shows its own box when the device write fails; a name or an alarm
                 // that it cannot take is told here, and the dialog stays open to correct it.
-                Logger.Log("BatchSetUp @ btnOK_Click Exception : " + ex.ToString());
                 if (!Constants.OFFLINE)
-                    MyMessageBox.ShowBox("Batch is not configured.\n" + ex.Message, "Set Up Batch", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Warning);
+                    showFailure("Batch is not configured.", ex);
                 else
                     this.DialogResult = DialogResult.Cancel;
             }
