@@ -58,11 +58,7 @@ namespace LMView
             this.Controls.Add(lblPCBIDCodes);
             this.Controls.Add(txtPCBIDCodes);
 
-            this.AcceptButton = addButton("Check", 610, (s, e) => checkAcceptance());
-            Button btnClose = addButton("Close", 700, null);
-            btnClose.DialogResult = DialogResult.Cancel;
-            this.CancelButton = btnClose;
-            this.ClientSize = new Size(800, iTop + 44);
+            addAcceptCancel("Check", (s, e) => checkAcceptance(), "Close", 790);
         }
 
         private void btnBrowse_Click(object sender, EventArgs e)

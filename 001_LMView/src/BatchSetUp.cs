@@ -37,12 +37,7 @@ namespace LMView
             chkDisplay.Text = "Display permanently on";
             bindField("", chkDisplay, "Checked", "DisplayPermenantOn");
 
-            Button btnOK = addButton("OK", 250, btnOK_Click);
-            Button btnCancel = addButton("Cancel", 340, null);
-            btnCancel.DialogResult = DialogResult.Cancel;
-            this.AcceptButton = btnOK;
-            this.CancelButton = btnCancel;
-            this.ClientSize = new Size(450, iTop + 44);
+            addAcceptCancel("OK", btnOK_Click, "Cancel", 430);
         }
 
         private DateTimePicker newDateTimePicker()

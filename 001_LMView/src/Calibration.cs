@@ -34,12 +34,7 @@ namespace LMView
             cmbParameter.SelectedIndexChanged += (s, e) => showParameter();
             cmbParameter.SelectedIndex = 0;
 
-            Button btnOK = addButton("OK", 190, btnOK_Click);
-            Button btnCancel = addButton("Cancel", 280, null);
-            btnCancel.DialogResult = DialogResult.Cancel;
-            this.AcceptButton = btnOK;
-            this.CancelButton = btnCancel;
-            this.ClientSize = new Size(390, iTop + 44);
+            addAcceptCancel("OK", btnOK_Click, "Cancel", 370);
         }
 
         /// <summary>

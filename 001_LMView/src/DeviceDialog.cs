@@ -64,6 +64,19 @@ namespace LMView
         }
 
         /// <summary>
+        /// Puts the accept and cancel buttons under the last field, ending at iRight, and fits the
+        /// dialog around them.
+        /// </summary>
+        protected void addAcceptCancel(string sAccept, EventHandler onAccept, string sCancel, int iRight)
+        {
+            this.AcceptButton = addButton(sAccept, iRight - 180, onAccept);
+            Button btnCancel = addButton(sCancel, iRight - 90, null);
+            btnCancel.DialogResult = DialogResult.Cancel;
+            this.CancelButton = btnCancel;
+            this.ClientSize = new Size(iRight + 20, iTop + 44);
+        }
+
+        /// <summary>
         /// The four little-endian 16-bit values of an 8-byte block the logger gives.
         /// </summary>
         protected static short[] getWords(byte[] raw)
