@@ -25,7 +25,7 @@ namespace LMView.Common
             mnuConnect = new ToolStripMenuItem("&Connect", null, mnuConnect_Click);
             mnuDevice.DropDownItems.Add(mnuConnect);
             mnuDevice.DropDownItems.Add(new ToolStripMenuItem("Device &Information", null, mnuDeviceInformation_Click));
-            mnuDevice.DropDownItems.Add(new ToolStripMenuItem("&Set Up Batch...", null, mnuSetUpBatch_Click));
+            mnuDevice.DropDownItems.Add(new ToolStripMenuItem("&Set Up Batch...", null, (s, e) => showDeviceDialog("Set up batch", () => new BatchSetUp(new clsSetUpBatchOnLM(this)))));
             mnuDevice.DropDownItems.Add(new ToolStripMenuItem("Do&wnload...", null, mnuDownload_Click));
             mnuDevice.DropDownItems.Add(new ToolStripMenuItem("Download and &Append...", null, mnuDownloadAppend_Click));
             mnuDevice.DropDownItems.Add(new ToolStripMenuItem("Sto&p Batch", null, mnuStopBatch_Click));
@@ -101,19 +101,6 @@ namespace LMView.Common
             catch (Exception ex)
             {
                 showDeviceError("Device information", ex);
-            }
-        }
-
-        private void mnuSetUpBatch_Click(object sender, EventArgs e)
-        {
-            try
-            {
-                using (BatchSetUp frmBatchSetUp = new BatchSetUp(new clsSetUpBatchOnLM(this)))
-                    frmBatchSetUp.ShowDialog(this);
-            }
-            catch (Exception ex)
-            {
-                showDeviceError("Set up batch", ex);
             }
         }
 
