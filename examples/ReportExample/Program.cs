@@ -71,7 +71,7 @@ namespace ReportExample
 
             DeviceInfo device = new DeviceInfo();
             device.DeviceName = "Cold Room";
-            device.CompanyName = "Dalrodor";
+            device.CompanyName = "Cold Chain Instruments";
             device.ProductCode = "LM-T";
             device.SerialNumber = "LM-0421";
             device.Accuracy = "±0.5 °C";
