@@ -124,6 +124,8 @@ namespace LMView.Tests
             LMView window = openWindow();
             Assert.Equal(new[] { "Day 1 - 03:00:00", "1.00", "Day 1 - 00:00:00", "9.00", "5.80", "6.31" },
                 column(window.minMaxDataTable, SERIAL + "Temperature (C)"));
+            // MKT comes from the Celsius readings, shown in each column's unit.
+            Assert.Equal(new[] { "43.36", "279.45" }, new[] { "Temperature (F)", "Temperature (K)" }.Select(c => window.minMaxDataTable.Rows[5][SERIAL + c].ToString()));
             Assert.Equal(new[] { "8", "6", "2" }, column(window.alarmDataTable, SERIAL + "Temperature (C)"));
             Assert.Equal(10, window.mktDataTable.Rows.Count);
 

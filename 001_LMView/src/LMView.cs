@@ -306,7 +306,6 @@ namespace LMView
             List<LMDevice> lstDevices = littleMasterFileData.getEnableLMDevices();
             List<int> lstFields = getFields();
             List<int> lstValueFields = lstFields.GetRange(1, lstFields.Count - 1);
-            int unitField = littleMasterFileData.getUnit() == 'F' ? TEMPERATURE_DEGF_FIELD : TEMPERATURE_DEGC_FIELD;
 
             littleMasterDataTable = new LittleMasterDataTable(littleMasterFileData);
             littleMasterDataTable.initColumnList();
@@ -334,12 +333,12 @@ namespace LMView
             addDeviceColumns(minMaxDataTable, lstDevices, lstValueFields.ConvertAll(minMaxDataTable.getColumnName));
             minMaxDataTable.setActivationEnergy(activationEnergy);
 
-            // The alarm limits are kept in the batch's unit only, so the graph's Y range and alarm
-            // bands read the same scale as its readings.
+            // The alarm limits are kept in C only, as the graph's readings are, so its Y range and
+            // alarm bands read one scale.
             alarmDataTable = new AlarmDataTable(littleMasterFileData);
             alarmDataTable.initColumnList();
-            alarmDataTable.setColumnList(unitField);
-            addDeviceColumns(alarmDataTable, lstDevices, new string[] { alarmDataTable.getColumnName(unitField) });
+            alarmDataTable.setColumnList(TEMPERATURE_DEGC_FIELD);
+            addDeviceColumns(alarmDataTable, lstDevices, new string[] { alarmDataTable.getColumnName(TEMPERATURE_DEGC_FIELD) });
             alarmDataTable.loadDataTable();
 
             mktDataTable = new MKTDataTable(littleMasterFileData);
@@ -385,32 +384,32 @@ namespace LMView
 
         /// <summary>
         /// The graph's table: the first device's readings and the tags inside the window, in time
-        /// order. Columns: day and time, date-time text in the device's format, temperature in the
-        /// batch's unit, and the tag's name (empty on a reading).
+        /// order. Columns: day and time, date-time text in the device's format, temperature in C
+        /// (the stored unit the summary PDF converts from), and the tag's name (empty on a reading).
         /// </summary>
         private DataTable getCombineDataTable()
         {
             string sSerial = littleMasterFileData.getEnableLMDevices()[0].SerialNumber + "\n";
-            string sUnitColumn = littleMasterDataTable.getColumnName(littleMasterFileData.getUnit() == 'F' ? TEMPERATURE_DEGF_FIELD : TEMPERATURE_DEGC_FIELD);
+            string sTemperatureColumn = littleMasterDataTable.getColumnName(TEMPERATURE_DEGC_FIELD);
             DataTable table = new DataTable();
             table.Columns.Add(littleMasterDataTable.getColumnName(DATE_AND_TIME_FIELD));
             table.Columns.Add(littleMasterDataTable.getColumnName(7));
-            table.Columns.Add(sUnitColumn);
+            table.Columns.Add(sTemperatureColumn);
             table.Columns.Add(tagDataTable.getColumnName(TAG_NAME));
             List<KeyValuePair<DateTime, object[]>> lstRows = new List<KeyValuePair<DateTime, object[]>>();
             foreach (DataRow row in littleMasterDataTable.Rows)
             {
                 DateTime dt = DateTime.ParseExact(row["Datetime"].ToString(), littleMasterDataTable.DateTimeFormat, CultureInfo.InvariantCulture);
                 if (dt >= dtpFrom.Value && dt <= dtpTo.Value)
-                    lstRows.Add(new KeyValuePair<DateTime, object[]>(dt, new object[] { row[1], row[0], row[sSerial + sUnitColumn], "" }));
+                    lstRows.Add(new KeyValuePair<DateTime, object[]>(dt, new object[] { row[1], row[0], row[sSerial + sTemperatureColumn], "" }));
             }
-            if (tagDataTable.Columns.Contains(sSerial + sUnitColumn))
+            if (tagDataTable.Columns.Contains(sSerial + sTemperatureColumn))
             {
                 foreach (DataRow row in tagDataTable.Rows)
                 {
-                    if (row[sSerial + sUnitColumn].ToString() != "-")
+                    if (row[sSerial + sTemperatureColumn].ToString() != "-")
                         lstRows.Add(new KeyValuePair<DateTime, object[]>(DateTime.ParseExact(row["Datetime"].ToString(), tagDataTable.DateTimeFormat, CultureInfo.InvariantCulture),
-                            new object[] { row[1], row["Datetime"], row[sSerial + sUnitColumn], row[0] }));
+                            new object[] { row[1], row["Datetime"], row[sSerial + sTemperatureColumn], row[0] }));
                 }
             }
             // A stable sort keeps each tag after the reading logged at the same time.
@@ -429,8 +428,7 @@ namespace LMView
             zedGraph = new ZedGraphControl();
             zedGraph.Dock = DockStyle.Fill;
             tabGraph.Controls.Add(zedGraph);
-            lineChart = new LineChart(zedGraph, combineDataTable, alarmDataTable, mnuAlarmBands.Checked, true, null, littleMasterDataTable.DateTimeFormat,
-                littleMasterFileData.getUnit() == 'F' ? "°F" : "°C");
+            lineChart = new LineChart(zedGraph, combineDataTable, alarmDataTable, mnuAlarmBands.Checked, true, null, littleMasterDataTable.DateTimeFormat, "°C");
             zedGraph.AxisChange();
             zedGraph.Invalidate();
         }

@@ -255,7 +255,7 @@ namespace LMView
             if (bImportGraph)
             {
                 ZedGraph.ZedGraphControl objZedGraph = new Graph().getGraph(objReportInfo.CombineDataTable, objReportInfo.AlarmDataTable, "", GraphConstants.ChartType.LineWithSymbol,
-                    true, true, null, objReportInfo.DateTimeFormat, 750, 475, "°" + lmDevice.BatchConfiguration.getUnit());
+                    true, true, null, objReportInfo.DateTimeFormat, 750, 475, "°C");
                 objZedGraph.GetImage().Save(sChartPath, ImageFormat.Png);
             }
             objReportGenerator.GeneratePDF(sPdfFileName);

@@ -208,12 +208,13 @@ namespace LMView
                 else if (iRow == 5)
                 {
                     // MKT has meaning only for temperature columns, so humidity and dew point show
-                    // a dash instead.
+                    // a dash instead. It is worked out from the Celsius readings and shown in the
+                    // column's unit.
                     if (getColumnName(iCol) == "Humidity (%RH)" || getColumnName(iCol) == "Dew Point (C)" ||
                         getColumnName(iCol) == "Dew Point (F)")
                         return "-";
                     else
-                        return string.Format("{0:0.00}", getCalculatetedMKT(iDeviceNo, iCol));
+                        return string.Format("{0:0.00}", ConvertDataToUnit(iCol, getCalculatetedMKT(iDeviceNo, TEMPERATURE_DEGC_FIELD)));
                 }
             }
             return null;
