@@ -353,10 +353,11 @@ namespace LMView
             grdAlarm.DataSource = alarmDataTable;
             grdMKT.DataSource = mktDataTable;
 
-            // The window starts as the whole batch, from the first reading to the last.
-            DateTime[] arrDateTime = lstDevices[0].BatchDateTime;
-            DateTime dtFirst = arrDateTime.Length > 0 ? arrDateTime[0] : DateTime.Now;
-            DateTime dtLast = arrDateTime.Length > 0 ? arrDateTime[arrDateTime.Length - 1] : dtFirst;
+            // The window starts as every row of readings, from the first to the last; with several
+            // devices the rows stop at the shortest device's readings.
+            int iRows = littleMasterDataTable.getDataLength();
+            DateTime dtFirst = iRows > 0 ? (DateTime)littleMasterDataTable.getValueAt(0, DATE_AND_TIME_FIELD) : DateTime.Now;
+            DateTime dtLast = iRows > 0 ? (DateTime)littleMasterDataTable.getValueAt(iRows - 1, DATE_AND_TIME_FIELD) : dtFirst;
             dtpFrom.MinDate = dtpTo.MinDate = DateTimePicker.MinimumDateTime;
             dtpFrom.MaxDate = dtpTo.MaxDate = DateTimePicker.MaximumDateTime;
             dtpFrom.Value = dtFirst;
