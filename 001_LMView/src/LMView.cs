@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using LMView.Common;
 using ZedGraph;
@@ -413,12 +414,9 @@ namespace LMView
                             new object[] { row[1], row["Datetime"], row[sSerial + sTemperatureColumn], row[0] }));
                 }
             }
-            // A stable sort keeps each tag after the reading logged at the same time.
-            int index = 0;
-            List<KeyValuePair<int, KeyValuePair<DateTime, object[]>>> lstSorted = lstRows.ConvertAll(r => new KeyValuePair<int, KeyValuePair<DateTime, object[]>>(index++, r));
-            lstSorted.Sort((a, b) => a.Value.Key != b.Value.Key ? a.Value.Key.CompareTo(b.Value.Key) : a.Key.CompareTo(b.Key));
-            foreach (KeyValuePair<int, KeyValuePair<DateTime, object[]>> row in lstSorted)
-                table.Rows.Add(row.Value.Value);
+            // OrderBy is a stable sort: each tag stays after the reading logged at the same time.
+            foreach (KeyValuePair<DateTime, object[]> row in lstRows.OrderBy(r => r.Key))
+                table.Rows.Add(row.Value);
             return table;
         }
 
