@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using com.dalrodor.modbus.util;
 using LMView.Class;
 using LMView.Common;
@@ -96,9 +97,12 @@ namespace LMView.Tests
             setUpBatch.alarmTemp3Field_ = "-1.25";
             setUpBatch.alarmDelay1Field_ = 90;
             setUpBatch.alarmDelay3Field_ = 5;
-            setUpBatch.tempUnit_ = 'F';
+            BatchSetUp dialog = new BatchSetUp(setUpBatch);
+            dialog.Show();
+            ((ComboBox)dialog.Controls["tempUnit_"]).SelectedItem = 'F';
 
-            List<string> lstBoxes = TestSupport.closeModalBoxes(setUpBatch.configureBatch);
+            List<string> lstBoxes = TestSupport.closeModalBoxes(dialog.AcceptButton.PerformClick);
+            dialog.Close();
 
             Assert.Contains(lstBoxes, b => b.Contains("Batch is Configured Successfully."));
             BatchConfiguration config = new LittleMasterDevice().getBatchConfiguration();

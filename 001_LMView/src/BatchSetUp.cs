@@ -33,6 +33,8 @@ namespace LMView
             cmbUnit.DropDownStyle = ComboBoxStyle.DropDownList;
             cmbUnit.Items.AddRange(new object[] { 'C', 'F' });
             bindField("Unit", cmbUnit, "SelectedItem", "tempUnit_");
+            // A ComboBox raises no SelectedItemChanged, so the choice is written back on its index.
+            cmbUnit.SelectedIndexChanged += (s, e) => cmbUnit.DataBindings["SelectedItem"].WriteValue();
             CheckBox chkDisplay = new CheckBox();
             chkDisplay.Text = "Display permanently on";
             bindField("", chkDisplay, "Checked", "DisplayPermenantOn");
