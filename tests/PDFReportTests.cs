@@ -129,7 +129,7 @@ namespace LMView.Tests
         /// <summary>
         /// Title, company, summary, readings and min/max always; the calibration certificate, the
         /// MKT row at the dialog's activation energy, the reviewer and approver, and the chart's PNG
-        /// only when ticked. The window's own MKT stays at its activation energy.
+        /// with its page after the readings only when ticked. The window's own MKT stays at its activation energy.
         /// </summary>
         [Theory]
         [InlineData(true)]
@@ -155,7 +155,8 @@ namespace LMView.Tests
             List<string> lstBoxes = clickReport(frmPDFReport);
 
             Assert.Equal("PDF Report: " + sPdf + " pdf File Created.", lstBoxes[0]);
-            string sPdfText = string.Join("\n", TestSupport.readPdf(sPdf)).Replace("*", "");
+            List<string> lstPages = TestSupport.readPdf(sPdf);
+            string sPdfText = string.Join("\n", lstPages).Replace("*", "");
             foreach (string text in new[] { "|Cold Room Report|Example Pharma|", "|Cold room, first week.|", "|BATCH NAME : |BATCH 1   |",
                 "|START DATE AND TIME : |01-03-2026 22:00:00|", "|SERIAL No. : |LM000042|", "|Company : Example Pharma|Batch Name : BATCH 1|Serial No. : LM000042|",
                 "|Minimum|" + SERIAL + "Temperature (C) : Day 1 - 03:00:00|", "|" + SERIAL + "Temperature (C) : 9.00|", "|Average|" + SERIAL + "Temperature (C) : 5.00|",
@@ -171,6 +172,7 @@ namespace LMView.Tests
             Assert.Equal(bTicked, File.Exists(sChart));
             if (bTicked)
                 Assert.Equal("PNG", Encoding.ASCII.GetString(File.ReadAllBytes(sChart), 1, 3));
+            Assert.Equal(bTicked ? new[] { lstPages.Count - 1 } : new int[0], Enumerable.Range(0, lstPages.Count).Where(i => lstPages[i].Contains("|IMAGE|")));
             Assert.Equal("5.36", window.minMaxTable().Rows[5]["LM000042\nTemperature (C)"]);
         }
 

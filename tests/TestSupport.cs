@@ -150,7 +150,8 @@ namespace LMView.Tests
 
         /// <summary>
         /// A PDF read back as one string per page: "|"-separated text runs, a run in a bold font as
-        /// *run*, and after "#" the runs of the forms the page draws (the N of "Page n of N" is one).
+        /// *run*, and after "#" the runs of the forms the page draws (the N of "Page n of N" is one)
+        /// and |IMAGE| for each picture.
         /// </summary>
         public static List<string> readPdf(string sPath)
         {
@@ -166,6 +167,8 @@ namespace LMView.Tests
                     PrStream form = (PrStream)PdfReader.GetPdfObject(forms.Get(name));
                     if (PdfName.Form.Equals(form.Get(PdfName.Subtype)))
                         text.Append(readRuns(PdfReader.GetStreamBytes(form), form.GetAsDict(PdfName.Resources) ?? resources));
+                    else if (PdfName.Image.Equals(form.Get(PdfName.Subtype)))
+                        text.Append("|IMAGE|");
                 }
                 pages.Add(text.ToString());
             }

@@ -18,7 +18,8 @@ namespace LMView
     /// given), the min/max table, then the readings, under a header naming the company, batch and
     /// device, with "Page n of N" on every page and, with Edit Footer, the reviewer and approver
     /// in every page's footer. The template has no PDF
-    /// graph: with Import Graph the main window's chart is saved as PNG at the chart path.
+    /// graph: with Import Graph the main window's chart is saved as PNG at the chart path, and
+    /// that picture is the last page.
     /// </summary>
     public class LittleMasterPDFReport
     {
@@ -257,6 +258,7 @@ namespace LMView
                 ZedGraph.ZedGraphControl objZedGraph = new Graph().getGraph(objReportInfo.CombineDataTable, objReportInfo.AlarmDataTable, "", GraphConstants.ChartType.LineWithSymbol,
                     true, true, null, objReportInfo.DateTimeFormat, 750, 475, "°C");
                 objZedGraph.GetImage().Save(sChartPath, ImageFormat.Png);
+                objReportGenerator.GraphImagePath = sChartPath;
             }
             objReportGenerator.GeneratePDF(sPdfFileName);
         }

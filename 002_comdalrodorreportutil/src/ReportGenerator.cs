@@ -98,13 +98,20 @@ namespace com.dalrodor.reportutil
         /// </summary>
         public ReportConstants.ReportInfoOn ReportInfoOn { get; set; }
 
+        /// <summary>
+        /// Path of a graph picture (PNG) that the PDF shows on a page of its own after the stages'
+        /// reports, under the last report's header, scaled to the page width. None when null.
+        /// </summary>
+        public string GraphImagePath { get; set; }
+
         #endregion
 
         #region Methods
 
         /// <summary>
         /// Writes the PDF: the title page unless ReportInputs.IsTittlePageSkip, then each stage's
-        /// reports, each under a header naming it, with "Page n of N" on every page.
+        /// reports, each under a header naming it, then the graph picture if any, with
+        /// "Page n of N" on every page.
         /// </summary>
         public void GeneratePDF(string sPdfPath)
         {
@@ -153,6 +160,13 @@ namespace com.dalrodor.reportutil
                     // The report's next new page takes the header set here.
                     if (headerFooter != null) setHeaderFooter(headerFooter, stageReport, document);
                     stageReport.Value.Generate(document);
+                }
+                if (GraphImagePath != null)
+                {
+                    Image graph = Image.GetInstance(File.ReadAllBytes(GraphImagePath));
+                    graph.ScaleToFit(document.Right - document.Left, document.Top - document.Bottom);
+                    document.NewPage();
+                    document.Add(graph);
                 }
 
                 // The sign-off is drawn on each page ended while it is on, so turning it on now
