@@ -129,7 +129,8 @@ namespace LMView.Tests
         /// <summary>
         /// Title, company, summary, readings and min/max always; the calibration certificate, the
         /// MKT row at the dialog's activation energy, the reviewer and approver, and the chart's PNG
-        /// with its page after the readings only when ticked. The window's own MKT stays at its activation energy.
+        /// with its page after the readings only when ticked. The window's own MKT stays at its
+        /// activation energy.
         /// </summary>
         [Theory]
         [InlineData(true)]
