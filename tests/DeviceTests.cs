@@ -64,6 +64,20 @@ namespace LMView.Tests
             Assert.Equal(255, lmDevice.PDFData[39].Day);
         }
 
+        /// <summary>
+        /// A first download that fails while the file's header is written leaves no part file.
+        /// </summary>
+        [Fact]
+        public void Download_FailingInTheHeader_LeavesNoFile()
+        {
+            string sFile = Path.Combine(sFolder, "c.lmd");
+            LittleMasterDevice device = new LittleMasterDevice();
+            device.getBatchConfiguration().setOperatorName(null);
+
+            Assert.Throws<ArgumentNullException>(() => device.downloadDataFromLittleMaster(sFile));
+            Assert.False(File.Exists(sFile));
+        }
+
         [Fact]
         public void DownloadAndAppend_KeepsBothLoggersBatchesInOneFile()
         {

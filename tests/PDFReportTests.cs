@@ -76,6 +76,23 @@ namespace LMView.Tests
         }
 
         /// <summary>
+        /// In F the mean and its deviation are both taken in F, and a NaN reading is left out of the
+        /// average as it is of the other statistics; the settings dialog's instance has no report
+        /// data and writes none.
+        /// </summary>
+        [Fact]
+        public void SummaryPdf_FahrenheitStatisticsLeaveNaNOut_NoReportDataNoReport()
+        {
+            LMView window = openWindow();
+            ReportInfo objReportInfo = window.getReportInfo();
+            objReportInfo.LMDevice.BatchConfiguration.setUnit('F');
+            objReportInfo.CombineDataTable.Rows.Add(objReportInfo.CombineDataTable.Rows[7].ItemArray.Take(2).Concat(new[] { "NaN", "" }).ToArray());
+
+            Assert.Contains("|33.80 °F|48.20 °F|41.90 °F|41.90 °F ± 4.76 °F |", writeSummary(objReportInfo)[0]);
+            Assert.Null(new PDFReport(window).GenerateReport());
+        }
+
+        /// <summary>
         /// The page draws an image.
         /// </summary>
         private static void assertImage(string sPdf, int iPage)

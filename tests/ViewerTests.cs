@@ -104,6 +104,28 @@ namespace LMView.Tests
             Assert.Null(window.littleMasterTable());
         }
 
+        /// <summary>
+        /// A file opened to read closes; an int is written big-endian as the other values are;
+        /// trailing readings at the skip limit are cut with their times; a file that cannot be
+        /// opened after one that was read is told.
+        /// </summary>
+        [Fact]
+        public void FileClasses_ReadModeCloses_IntBigEndian_SkipReadingsCutWithTheirTimes_MissingFileTold()
+        {
+            string sFile = Path.Combine(sFolder, "skip.lmd");
+            TestSupport.writeLoggerFile(sFile, Start, 3600, new short[] { 500, 600, 32767, 32767 }, new double[] { 8, 6, 2 });
+            LMDevice device = new LittleMasterFileData(sFile).getLMDevices()[0];
+            Assert.Equal(new[] { 2, 2 }, new[] { device.BatchData[0].Length, device.BatchDateTime.Length });
+            Assert.Single(TestSupport.closeModalBoxes(() => new LittleMasterFileData(Path.Combine(sFolder, "missing.lmd"))));
+
+            new LittleMasterFile(sFile, "r").close();
+            LittleMasterFile f = new LittleMasterFile(sFile, "rw");
+            f.seek(2524);
+            f.write(0x01020304);
+            f.close();
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(sFile).Skip(2524).Take(4));
+        }
+
         [Fact]
         public void TaggedEvents_ShowTheTagsInsideTheWindowBothEndsIncluded()
         {
@@ -220,11 +242,14 @@ namespace LMView.Tests
             string[] arrLines = File.ReadAllLines(sCSV);
             Assert.Equal("Batch Name,BATCH 1   ", arrLines[0]);
             Assert.Equal("", arrLines[7]);
-            Assert.Equal("Datetime, Day And Time(HH:mm:ss), LM000042 Temperature (C), LM000042 Temperature (F), LM000042 Temperature (K), ", arrLines[8]);
+            Assert.Equal("Datetime,Day And Time(HH:mm:ss),LM000042 Temperature (C),LM000042 Temperature (F),LM000042 Temperature (K)", arrLines[8]);
             Assert.Equal("01-03-2026 22:00:00,Day 1 - 22:00:00,5,41,278.14", arrLines[9]);
             Assert.Equal(new[] { "", "" }, arrLines.Skip(19).Take(2));
             Assert.Equal(new[] { "Minimum,", ",", "Maximum,", ",", "Average,", "MKT," }, arrLines.Skip(21).Select(l => l.Substring(0, l.IndexOf(',') + 1)));
             Assert.StartsWith("MKT,6.31,", arrLines[26]);
+            // A folder chosen in place of a file is told.
+            Assert.Contains(TestSupport.closeModalBoxes(() => new LittleMasterTableGridView().exportToCSV(window.batchDataTable, window.littleMasterDataTable, window.minMaxDataTable, window.activationEnergy, sFolder)),
+                b => b.Contains("CSV report is not generated due to Error."));
         }
 
         [Fact]

@@ -244,7 +244,7 @@ namespace LMView
             return "Operator:" + operatorName
             + "\r\nBatchName:" + batchName
                     + "\r\nCurrentTime:"
-                    + currentTime
+                    + getCurrentTime()
                     + "\r\nStartTime:"
                     + startTime
                     + "\r\nStopTime:"

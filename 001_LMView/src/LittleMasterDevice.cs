@@ -669,15 +669,13 @@ namespace LMView
             }      
             catch (Exception e)      
             {
-                // This closes whatever form is active at that moment, not the clearMemoryInfo
-                // reference.
-                System.Windows.Forms.Form.ActiveForm.Close();
+                clearMemoryInfo.Close();
                 Logger.Log("LittleMasterDevice @ setUpBatchConfiguration Exception : " + e.ToString());
                 throw;      
             }
             finally
             {
-                System.Windows.Forms.Form.ActiveForm.Close(); 
+                clearMemoryInfo.Close(); 
             }
         }
 
@@ -1346,7 +1344,8 @@ namespace LMView
                 // exception is rethrown.
                 try
                 {
-                    pb.Close();
+                    if (pb != null)
+                        pb.Close();
                     f.close();
                     if (bIsMultipleDeviceFile)
                         DeleteTempFile(saveFileName, false);
@@ -1363,7 +1362,8 @@ namespace LMView
             {
                 try
                 {
-                    pb.Close();
+                    if (pb != null)
+                        pb.Close();
                     f.close();
                 }
                 catch (Exception)
@@ -1442,6 +1442,7 @@ namespace LMView
         {
             FileStream fs = new FileStream(sRefFileName, FileMode.Open);
             String tempFileName = System.IO.Path.GetDirectoryName(sRefFileName) + "\\" + Constants.TEMP_FILENAME + System.IO.Path.GetExtension(sRefFileName);
+            using (fs)
             using (FileStream tempFs = File.Create(tempFileName, (int)fs.Length))
             {
                 byte[] arrFs = new byte[fs.Length];

@@ -20,7 +20,7 @@ namespace LMView
         private Stream s = new MemoryStream();
         /// <summary>
         /// Any mode other than "r" opens read-write and creates the file when absent; in "r" mode
-        /// the writer stays null, so write, seek and close will fail.
+        /// the writer stays null, so write and seek will fail.
         /// </summary>
         public LittleMasterFile(string fileName, string mode)
         {
@@ -74,11 +74,13 @@ namespace LMView
         }
 
         /// <summary>
-        /// Only closes the writer; a file opened in "r" mode has no writer to close.
+        /// Closes the writer, or the file itself when it was opened in "r" mode without one.
         /// </summary>
         public void close()
         {
-            aqwireFile.Close();
+            if (aqwireFile != null)
+                aqwireFile.Close();
+            fs.Close();
         }
 
         public void seek(long pos)
@@ -98,7 +100,9 @@ namespace LMView
 
         public void write(int b)
         {
-            aqwireFile.Write(b);
+            byte[] i = BitConverter.GetBytes(b);
+            Array.Reverse(i);
+            aqwireFile.Write(i);
         }
 
         public void write(byte[] b)

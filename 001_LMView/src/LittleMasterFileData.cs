@@ -21,7 +21,7 @@ namespace LMView
     {
         /// <summary>
         /// Static, so the stream is shared across instances; the constructor closes it when it
-        /// finishes.
+        /// finishes and clears it.
         /// </summary>
         public static FileStream fs;
         private BinaryReader br;
@@ -247,6 +247,7 @@ namespace LMView
                     fs.Flush();
                     fs.Close();
                     fs.Dispose();
+                    fs = null;
                 }
             }
         }
@@ -678,7 +679,7 @@ namespace LMView
         /// <summary>
         /// Removes trailing readings equal to dSkipLimit and moves the stop time back by interval x
         /// count; for example, 3 trailing at 60 s gives 180000 ms earlier. Only BatchData[0] sets
-        /// the count, and every series is cut by it.
+        /// the count, and every series and its timestamps are cut by it.
         /// </summary>
         private void validateAndUpdateDevice(LMDevice lmDevice)
         {
@@ -707,6 +708,9 @@ namespace LMView
                     }
                     lmDevice.BatchData = null;
                     lmDevice.BatchData = lstNewBatchData;
+                    DateTime[] newDateTime = new DateTime[lmDevice.BatchDateTime.Length - SkipCount];
+                    Array.Copy(lmDevice.BatchDateTime, 0, newDateTime, 0, newDateTime.Length);
+                    lmDevice.BatchDateTime = newDateTime;
 
                     long batchStopTime = lmDevice.BatchConfiguration.getStopTime();
                     batchStopTime -= lmDevice.BatchConfiguration.getInterval() * SkipCount * 1000L;

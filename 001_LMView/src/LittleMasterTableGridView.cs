@@ -34,10 +34,10 @@ namespace LMView
         /// </summary>
         public void exportToCSV(DataTable batchTable, DataTable dataTable, DataTable minmaxTable, double activationEnergy, string csvFileName)
         {
+            System.IO.StreamWriter file = null;
             try
             {
-                // The writer is not disposed if an exception other than IOException is thrown.
-                System.IO.StreamWriter file = new System.IO.StreamWriter(csvFileName, false);
+                file = new System.IO.StreamWriter(csvFileName, false);
 
                 //Batch setting table fields
                 int columnCount = batchTable.Columns.Count;
@@ -65,9 +65,8 @@ namespace LMView
                     // which would split a CSV header line.
                     string coloumname = dataTable.Columns[i].ColumnName?.Replace("\n", " ")?.Replace("\r", "");
                     file.Write(coloumname);
-                    // Every header name is followed by a comma and a space, including the last
-                    // one.
-                    file.Write(", ");
+                    if (i < stripCount - 1)
+                        file.Write(",");
                 }
                 file.Write(file.NewLine);
                 columnCount = dataTable.Columns.Count;
@@ -115,8 +114,10 @@ namespace LMView
                 file.Close();
                 MyMessageBox.ShowBox(csvFileName + " \ncsv File Created.", "CSV Report", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Information);
             }
-            catch (System.IO.IOException ex)
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
             {
+                if (file != null)
+                    file.Close();
                 Logger.Log(ex.Message);
                 MyMessageBox.ShowBox("CSV report is not generated due to Error.", "Error", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Error);
             }

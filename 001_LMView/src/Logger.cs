@@ -14,9 +14,10 @@ namespace LMView
         {
             string strFile = Application.StartupPath + "\\LmViewIN074.bin";
 
+            FileStream fs = null;
             try
             {
-                FileStream fs = new FileStream(strFile, FileMode.OpenOrCreate, FileAccess.Write);
+                fs = new FileStream(strFile, FileMode.OpenOrCreate, FileAccess.Write);
                 StreamWriter sw = new StreamWriter(fs);
 
                 // Move to the end of the file
@@ -30,6 +31,8 @@ namespace LMView
             }
             catch (Exception ex)
             {
+                if (fs != null)
+                    fs.Close();
             }
         }
     }

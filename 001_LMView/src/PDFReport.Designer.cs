@@ -487,9 +487,6 @@ namespace LMView
 
 		private void btnReport_Click(object sender, EventArgs e)
 		{
-			if (System.IO.File.Exists(this.pdfReportName))
-				System.IO.File.Delete(this.pdfReportName);
-
 			if (this.txtBoxReportTitle.Text == "")
 			{
 				MyMessageBox.ShowBox("Report Title can not be blank.", "PDF Report", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Information);
@@ -507,7 +504,7 @@ namespace LMView
 				{
 					try
 					{
-						double tmp = double.Parse(this.txtBoxActivationEnergy.Text);
+						double tmp = double.Parse(this.txtBoxActivationEnergy.Text, System.Globalization.CultureInfo.InvariantCulture);
 					}
 					catch
 					{
@@ -519,6 +516,8 @@ namespace LMView
 				}
 				if (this.pdfReportName != "")
 				{
+					if (System.IO.File.Exists(this.pdfReportName))
+						System.IO.File.Delete(this.pdfReportName);
 					this.exportToPDF();
 				}
 				else
@@ -562,7 +561,7 @@ namespace LMView
 				// PDF report with MKT condition
 				if (isMKT)
 				{
-					double activationEnergyNum = double.Parse(this.txtBoxActivationEnergy.Text);
+					double activationEnergyNum = double.Parse(this.txtBoxActivationEnergy.Text, System.Globalization.CultureInfo.InvariantCulture);
 					objPDFObj.setActivationEnergy(activationEnergyNum);
 					objPDFObj.setMkt(activationEnergyNum);
 				}
@@ -589,6 +588,7 @@ namespace LMView
 			}
 			catch (Exception exp)
 			{
+				Logger.Log("PDFReport @ exportToPDF Exception : " + exp.ToString());
 				MyMessageBox.ShowBox("PDF report is not Created.", "Error", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Error);
 			}
 

@@ -116,8 +116,9 @@ namespace LMView
 			finally
 			{
 				// Runs on every path, including the early error return, so the file written so far
-				// is closed and flushed.
-				document.Close();
+				// is closed and flushed; without report data no document was made.
+				if (document != null)
+					document.Close();
 			}
 
 			MessageBox.Show("PDF report generated successfully.", "Generate Report", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -286,7 +287,7 @@ namespace LMView
 						maximum = Constants.GetFormatedValue(Convert.ToString(this.GetUnitConvertedTempValue(maxValue))) + this.strUnit;
 						average = Constants.GetFormatedValue(Convert.ToString(this.GetUnitConvertedTempValue(avg))) + this.strUnit;
 						// Shown as "mean ± deviation", for example "5.2 °C ± 0.8 °C Σ".
-						avgAndStd = average + " ± " + Constants.GetFormatedValue(Convert.ToString(this.computeStdDev(this.objReportInfo.CombineDataTable, avg))) + this.strUnit + " Σ";
+						avgAndStd = average + " ± " + Constants.GetFormatedValue(Convert.ToString(this.computeStdDev(this.objReportInfo.CombineDataTable, this.GetUnitConvertedTempValue(avg)))) + this.strUnit + " Σ";
 						// Activation energy comes from the report settings and is passed in the
 						// same units that calculateMKT expects.
 						MKT = Constants.GetFormatedValue(Convert.ToString(this.GetUnitConvertedTempValue(Constants.calculateMKT(this.objReportInfo.CombineDataTable, this.objReportInfo.ActivationEnergy)))) + this.strUnit;
@@ -396,6 +397,9 @@ namespace LMView
 			for (int i = 0; i < dtCombineDataTable.Rows.Count; i++)
 			{
 				double float_value = double.Parse(dtCombineDataTable.Rows[i][2].ToString());
+				// NaN readings are skipped, as in the other statistics.
+				if (double.IsNaN(float_value))
+					continue;
 				average += float_value;
 				counter++;
 			}

@@ -106,8 +106,8 @@ namespace LMView
             // throws here, before any time or alarm value reaches config.
             strbatch = strbatch + "          ".Substring(strbatch.Length);
             config.setBatchName(strbatch);
-            // A failure here only shows a message and continues, so the remaining settings are
-            // still applied and sent even if a time was rejected.
+            // A failure here shows its message and ends the set-up, so nothing is sent with a
+            // rejected time.
             try
             {
                 config.setStartTime(startDateField.Ticks);
@@ -117,6 +117,7 @@ namespace LMView
             catch (Exception e)
             {                
                 System.Windows.Forms.MessageBox.Show(e.Message);
+                throw;
             }
             // Parses with the current culture, so the text must use that culture's decimal
             // separator. Empty or non-numeric text throws FormatException, leaving config partly
