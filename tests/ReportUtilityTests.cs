@@ -256,6 +256,17 @@ namespace LMView.Tests
             }
         }
 
+        [Fact]
+        public void ReportTitles_MapBackToEachOfferedType()
+        {
+            foreach (ReportConstants.ReportType reportType in ReportConstants.reportTypes)
+            {
+                string sTitle = ReportConstants.getReportTitle(reportType);
+                Assert.NotEqual("", sTitle);
+                Assert.Equal(reportType, ReportConstants.getReportType(sTitle));
+            }
+        }
+
         [Theory]
         [InlineData(ReportConstants.ReportInfoOn.LastPage)]
         [InlineData(ReportConstants.ReportInfoOn.AllPage)]

@@ -329,6 +329,9 @@ namespace com.dalrodor.reportutil
                 case ReportType.CUSTOM_REPORT:
                     return "Custom Report";
 
+                case ReportType.OBSERVATION_CONCLUSION:
+                    return "Observation & Conclusion";
+
                 case ReportType.EVENT_REPORT:
                     return "Event Report";
 
@@ -380,6 +383,9 @@ namespace com.dalrodor.reportutil
 
                 case "Custom Report":
                     return ReportType.CUSTOM_REPORT;
+
+                case "Observation & Conclusion":
+                    return ReportType.OBSERVATION_CONCLUSION;
 
                 case "Event Report":
                     return ReportType.EVENT_REPORT;
