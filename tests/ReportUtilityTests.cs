@@ -193,9 +193,9 @@ namespace LMView.Tests
                 pages[(int)template - 1] = writePdf(generator).Single();
             }
 
-            // Format 2 lists a field that has a label, shows the interval without whole days and
-            // the loggers as a table.
-            foreach (string text in new[] { "BATCH NO : ", "OPERATOR : ", "INTERVAL (HH:MM:SS) : |01:01:01", "|LM-1|Room|" })
+            // Format 2 lists a field that has a label, shows the interval with whole days in the
+            // hours and the loggers as a table.
+            foreach (string text in new[] { "BATCH NO : ", "OPERATOR : ", "INTERVAL (HH:MM:SS) : |25:01:01", "|LM-1|Room|" })
                 Assert.Contains(text, pages[0]);
             Assert.DoesNotContain("orphan", pages[0]);
             Assert.DoesNotContain("VERSION", pages[0]);

@@ -126,10 +126,9 @@ namespace com.dalrodor.reportutil
 
                 Paragraph si1 = new Paragraph();
                 si1.Add(new Chunk("INTERVAL (HH:MM:SS) : ", ReportConstants.TITLE_PAGE_SUB_TOPIC_FONT));
-                // Only the hours, minutes and seconds parts are shown, so whole days drop out:
-                // 90061 seconds (1 day, 1 hour, 1 minute, 1 second) prints as 01:01:01, and 3725
-                // prints as 01:02:05.
-                String interval = String.Format("{0,0:00}:{1,0:00}:{2,0:00}", TimeSpan.FromSeconds(BatchInfo.StoreInterval).Hours, TimeSpan.FromSeconds(BatchInfo.StoreInterval).Minutes, TimeSpan.FromSeconds(BatchInfo.StoreInterval).Seconds);
+                // Whole days count in the hours: 90061 seconds (1 day, 1 hour, 1 minute, 1 second)
+                // prints as 25:01:01, and 3725 prints as 01:02:05.
+                String interval = String.Format("{0,0:00}:{1,0:00}:{2,0:00}", (int)TimeSpan.FromSeconds(BatchInfo.StoreInterval).TotalHours, TimeSpan.FromSeconds(BatchInfo.StoreInterval).Minutes, TimeSpan.FromSeconds(BatchInfo.StoreInterval).Seconds);
                 si1.Add(new Chunk(interval, ReportConstants.TITLE_PAGE_TEXT_FONT));
 
                 list.Add(new ListItem(si1));
