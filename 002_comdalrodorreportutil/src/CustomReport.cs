@@ -22,8 +22,10 @@ namespace com.dalrodor.reportutil {
             if ((CustomDataTable.Columns.Count - 1) > ReportConstants.MAXIMUM_CHANNELS_FOR_PORTRAIT) {
                 maxRecordPerPage = 45;
                 document.SetPageSize(PageSize.A4.Rotate());
-                // The margins are fractions of the size read before SetPageSize. After a rotation,
-                // the width and height used here are still the old orientation's values.
+                // The margins are fractions of the size just set, so a rotation swaps the width
+                // and height they are taken from.
+                pageWidth = document.PageSize.Width;
+                pageHeight = document.PageSize.Height;
                 document.SetMargins(pageWidth * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.LEFT_MARGIN_INDEX],
                                     pageWidth * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.RIGHT_MARGIN_INDEX],
                                     pageHeight * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.TOP_MARGIN_INDEX],
@@ -32,6 +34,8 @@ namespace com.dalrodor.reportutil {
             else {
                 maxRecordPerPage = 75;
                 document.SetPageSize( PageSize.A4 );
+                pageWidth = document.PageSize.Width;
+                pageHeight = document.PageSize.Height;
                 document.SetMargins( pageWidth * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.LEFT_MARGIN_INDEX],
                                     pageWidth * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.RIGHT_MARGIN_INDEX],
                                     pageHeight * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.TOP_MARGIN_INDEX],
@@ -113,6 +117,8 @@ namespace com.dalrodor.reportutil {
             // Unlike Format_1, every column counts here, including the non-channel ones.
             if (CustomDataTable.Columns.Count > ReportConstants.MAXIMUM_CHANNELS_FOR_PORTRAIT) {
                 document.SetPageSize(PageSize.A4.Rotate());
+                pageWidth = document.PageSize.Width;
+                pageHeight = document.PageSize.Height;
                 document.SetMargins(pageWidth * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.LEFT_MARGIN_INDEX],
                                     pageWidth * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.RIGHT_MARGIN_INDEX],
                                     pageHeight * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.TOP_MARGIN_INDEX],
@@ -120,6 +126,8 @@ namespace com.dalrodor.reportutil {
             }
             else {
                 document.SetPageSize( PageSize.A4 );
+                pageWidth = document.PageSize.Width;
+                pageHeight = document.PageSize.Height;
                 document.SetMargins( pageWidth * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.LEFT_MARGIN_INDEX],
                                     pageWidth * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.RIGHT_MARGIN_INDEX],
                                     pageHeight * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.TOP_MARGIN_INDEX],
@@ -247,7 +255,7 @@ namespace com.dalrodor.reportutil {
                 ReportFormat.createTableHeaders(dataTable, headers);
 
                 DateTime recordDate = new DateTime();
-                int dayOfWeek = -1;
+                DateTime lastDate = DateTime.MinValue;
                 int cellColorIndicator = 1;
                 for (int i = 0; i < recordCount; i++) {
                     // The timestamp is read in DATE_TIME_FORMAT, as Format_3 reads it; the current
@@ -257,11 +265,10 @@ namespace com.dalrodor.reportutil {
                     String cellValue = null;
                     Color cellColor = null;
 
-                    // A full-width date row is added whenever the day of the week differs from the
-                    // previous record's. Records from the same weekday in different weeks, if they
-                    // are adjacent, share one date row. The -1 start makes sure the first record
-                    // always gets a date row.
-                    if (!(((int)recordDate.DayOfWeek) == dayOfWeek)) {
+                    // A full-width date row is added whenever the date differs from the previous
+                    // record's. The MinValue start makes sure the first record always gets a date
+                    // row.
+                    if (!(recordDate.Date == lastDate)) {
                         cellValue = recordDate.ToString( ReportConstants.DATE_STAMP_FORMAT, CultureInfo.InvariantCulture );
 
                         Chunk dateChunk = new Chunk( cellValue, ReportConstants.DATA_TABLE_HEADER_FONT );
@@ -274,7 +281,7 @@ namespace com.dalrodor.reportutil {
                         // follows the page's channel count rather than the full data table.
                         dateCell.Colspan = recordColumnCount;
                         dataTable.AddCell( dateCell );
-                        dayOfWeek = (int)recordDate.DayOfWeek;
+                        lastDate = recordDate.Date;
                     }
 
                     cellValue = recordDate.ToString( ReportConstants.TIME_STAMP_FORMAT );
@@ -326,6 +333,8 @@ namespace com.dalrodor.reportutil {
 
             if (CustomDataTable.Columns.Count > ReportConstants.MAXIMUM_CHANNELS_FOR_PORTRAIT) {
                 document.SetPageSize(PageSize.A4.Rotate());
+                pageWidth = document.PageSize.Width;
+                pageHeight = document.PageSize.Height;
                 document.SetMargins(pageWidth * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.LEFT_MARGIN_INDEX],
                                     pageWidth * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.RIGHT_MARGIN_INDEX],
                                     pageHeight * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.TOP_MARGIN_INDEX],
@@ -333,6 +342,8 @@ namespace com.dalrodor.reportutil {
             }
             else {
                 document.SetPageSize( PageSize.A4 );
+                pageWidth = document.PageSize.Width;
+                pageHeight = document.PageSize.Height;
                 document.SetMargins( pageWidth * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.LEFT_MARGIN_INDEX],
                                     pageWidth * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.RIGHT_MARGIN_INDEX],
                                     pageHeight * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.TOP_MARGIN_INDEX],
@@ -449,7 +460,7 @@ namespace com.dalrodor.reportutil {
                 ReportFormat.createTableHeaders(dataTable, headers);
 
                 DateTime recordDate = new DateTime();
-                int dayOfWeek = -1;
+                DateTime lastDate = DateTime.MinValue;
                 int cellColorIndicator = 1;
                 for (int i = 0; i < recordCount; i++) {
                     // ParseExact throws when a timestamp does not match DATE_TIME_FORMAT exactly,
@@ -459,7 +470,7 @@ namespace com.dalrodor.reportutil {
                     String cellValue = null;
                     Color cellColor = null;
 
-                    if (!(((int)recordDate.DayOfWeek) == dayOfWeek)) {
+                    if (!(recordDate.Date == lastDate)) {
                         cellValue = recordDate.ToString( ReportConstants.DATE_STAMP_FORMAT, CultureInfo.InvariantCulture );
 
                         Chunk dateChunk = new Chunk( cellValue, ReportConstants.DATA_TABLE_HEADER_FONT );
@@ -470,7 +481,7 @@ namespace com.dalrodor.reportutil {
                         dateCell.HorizontalAlignment = PdfPCell.ALIGN_CENTER;
                         dateCell.Colspan = recordColumnCount;
                         dataTable.AddCell( dateCell );
-                        dayOfWeek = (int)recordDate.DayOfWeek;
+                        lastDate = recordDate.Date;
                     }
 
                     cellValue = recordDate.ToString( ReportConstants.TIME_STAMP_FORMAT );

@@ -88,9 +88,8 @@ namespace com.dalrodor.reportutil
                 ReportFormat.createTableHeaders(table, locationLine);       
 
                 DateTime date = DateTime.Now;
-                // Set to -1 so the first reading always gets a date separator row, since DayOfWeek
-                // is never negative.
-                int day = -1;
+                // Set to MinValue so the first reading always gets a date separator row.
+                DateTime day = DateTime.MinValue;
 
                 int maxCounter = maxRecordPerPage;
                 int raw = 0;
@@ -103,9 +102,9 @@ namespace com.dalrodor.reportutil
                         // FONT COLORS AND BACKGROUND
                         string val = null;
 
-                        // A new separator is added whenever the weekday differs from the previous
-                        // reading's weekday. It compares DayOfWeek, not the full date.
-                        if ((int)date.DayOfWeek != day)
+                        // A new separator is added whenever the date differs from the previous
+                        // reading's date.
+                        if (date.Date != day)
                         {
                             val = date.ToString(ReportConstants.DATE_STAMP_FORMAT, CultureInfo.InvariantCulture);
                             Chunk chunk = new Chunk(val, ReportConstants.DATA_TABLE_HEADER_FONT);
@@ -116,7 +115,7 @@ namespace com.dalrodor.reportutil
                             heading.HorizontalAlignment = Element.ALIGN_CENTER;
                             heading.Colspan = rows + 1;
                             table.AddCell(heading);
-                            day = (int)date.DayOfWeek;
+                            day = date.Date;
                             // The separator row uses about two data rows of space, so this page
                             // takes two fewer readings.
                             maxCounter = maxCounter - 2;
@@ -247,8 +246,8 @@ namespace com.dalrodor.reportutil
             // This resets the shared per-page channel limit on every call, so the value Generate
             // divides by is always 20 from here on.
             ReportConstants.MAXIMUM_CHANNELS_FOR_PAGE = 20;
-            // The width and height are read before SetPageSize, so margins are computed from the
-            // previous page size. SetPageSize only takes effect from the next page.
+            // The margins are fractions of the page size set here, read back after SetPageSize.
+            // SetPageSize only takes effect from the next page.
             float pageWidth = document.PageSize.Width;
             float pageHeight = document.PageSize.Height;
 
@@ -258,6 +257,8 @@ namespace com.dalrodor.reportutil
             {
                 maxRecordPerPage = 43;
                 document.SetPageSize(PageSize.A4.Rotate());
+                pageWidth = document.PageSize.Width;
+                pageHeight = document.PageSize.Height;
                 document.SetMargins((pageWidth * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.LEFT_MARGIN_INDEX]), (pageWidth * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.RIGHT_MARGIN_INDEX]), (pageHeight * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.TOP_MARGIN_INDEX]), (pageHeight * ReportConstants.LANDSCAPE_PAGE_MARGINS[ReportConstants.BOTTOM_MARGIN_INDEX]));
 
             }
@@ -265,6 +266,8 @@ namespace com.dalrodor.reportutil
             {
                 maxRecordPerPage = 66;
                 document.SetPageSize(PageSize.A4);
+                pageWidth = document.PageSize.Width;
+                pageHeight = document.PageSize.Height;
                 document.SetMargins((pageWidth * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.LEFT_MARGIN_INDEX]), (pageWidth * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.RIGHT_MARGIN_INDEX]), (pageHeight * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.TOP_MARGIN_INDEX]), (pageHeight * ReportConstants.PORTRAIT_PAGE_MARGINS[ReportConstants.BOTTOM_MARGIN_INDEX]));
 
             }
