@@ -48,20 +48,24 @@ namespace com.dalrodor.reportutil {
 
                 // This image object is built but not placed in the HTML output, which uses only
                 // the saved PNG file.
-                iTextSharp.text.Image reportImage = iTextSharp.text.Image.GetInstance((byte[])new ImageConverter().ConvertTo(graphControl.GetImage(), typeof(byte[])));
+                System.Drawing.Image graphImage = graphControl.GetImage();
+                iTextSharp.text.Image reportImage = iTextSharp.text.Image.GetInstance((byte[])new ImageConverter().ConvertTo(graphImage, typeof(byte[])));
 
-                // Failures to save are swallowed, so the HTML still points at the image path even
-                // if no file was written there.
+                // A failure to save is shown; the HTML still points at the image path even if no
+                // file was written there.
                 try {
                     // Tag graphs and plain graphs use separate file names so both can sit in one
                     // combined report without overwriting each other.
                     if (ReportName == "Tag Data Graph")
-                        graphControl.GetImage().Save(ReportImagePath + "TagDataGraph.PNG", ImageFormat.Png);
+                        graphImage.Save(ReportImagePath + "TagDataGraph.PNG", ImageFormat.Png);
                     else
-                        graphControl.GetImage().Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
+                        graphImage.Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
                 }
-                catch (Exception) {
+                catch (Exception ex) {
+                    MessageBox.Show(ex.ToString());
                 }
+                graphImage.Dispose();
+                graphControl.Dispose();
                 #endregion Data Graph Generation
                 // The disk path and the web path are separate. The image source assumes the files
                 // saved under ReportImagePath can be served from ReportImageWebPath plus
@@ -105,10 +109,13 @@ namespace com.dalrodor.reportutil {
                 graphControl.Height = Height;
 
                 try {
-                    graphControl.GetImage().Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
+                    using (System.Drawing.Image graphImage = graphControl.GetImage())
+                        graphImage.Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
                 }
-                catch (Exception) {
+                catch (Exception ex) {
+                    MessageBox.Show(ex.ToString());
                 }
+                graphControl.Dispose();
                 #endregion Data Graph Generation
 
                 templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/DataGraph.PNG");
@@ -149,10 +156,13 @@ namespace com.dalrodor.reportutil {
                 try {
                     // This writes to the same file name as the other formats, so several graphs in
                     // one output directory overwrite each other.
-                    graphControl.GetImage().Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
+                    using (System.Drawing.Image graphImage = graphControl.GetImage())
+                        graphImage.Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
                 }
-                catch (Exception) {
+                catch (Exception ex) {
+                    MessageBox.Show(ex.ToString());
                 }
+                graphControl.Dispose();
                 #endregion Data Graph Generation
 
                 templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/DataGraph.PNG");
