@@ -313,7 +313,7 @@ namespace com.dalrodor.reportutil
                     chunk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
 
                 headingPhrase = new PdfPCell(new Phrase(chunk));
-                headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
+                headingPhrase.HorizontalAlignment = Element.ALIGN_LEFT;
                 headingPhrase.Border = 0;
                 headingPhrase.PaddingTop = 5;
                 table.AddCell(headingPhrase);
@@ -324,7 +324,7 @@ namespace com.dalrodor.reportutil
             {
                 chunk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
                 headingPhrase = new PdfPCell(new Phrase(chunk));
-                headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
+                headingPhrase.HorizontalAlignment = Element.ALIGN_LEFT;
                 headingPhrase.Border = 0;
                 headingPhrase.PaddingTop = 5;
                 table.AddCell(headingPhrase);

@@ -189,7 +189,7 @@ namespace com.dalrodor.reportutil
                     chnk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
 
                 cell = new PdfPCell(new Phrase(chnk));
-                cell.HorizontalAlignment = Element.ALIGN_MIDDLE;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell.Border = 0;
                 cell.PaddingTop = 5f;
                 pTable.AddCell(cell);
@@ -202,7 +202,7 @@ namespace com.dalrodor.reportutil
             {
                 chnk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
                 cell = new PdfPCell(new Phrase(chnk));
-                cell.HorizontalAlignment = Element.ALIGN_MIDDLE;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell.Border = 0;
                 cell.PaddingTop = 5f;
                 pTable.AddCell(cell);

@@ -179,7 +179,7 @@ namespace com.dalrodor.reportutil
                     chnk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
 
                 cell = new PdfPCell(new Phrase(chnk));
-                cell.HorizontalAlignment = Element.ALIGN_MIDDLE;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell.Border = Rectangle.NO_BORDER;
                 cell.PaddingTop = 5f;
                 pTable.AddCell(cell);
@@ -192,7 +192,7 @@ namespace com.dalrodor.reportutil
             {
                 chnk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
                 cell = new PdfPCell(new Phrase(chnk));
-                cell.HorizontalAlignment = Element.ALIGN_MIDDLE;
+                cell.HorizontalAlignment = Element.ALIGN_LEFT;
                 cell.Border = Rectangle.NO_BORDER;
                 cell.PaddingTop = 5f;
                 pTable.AddCell(cell);
@@ -349,7 +349,9 @@ namespace com.dalrodor.reportutil
                 phr.Add(tableHeader);
             }
             catch (Exception e)
-            { }
+            {
+                System.Windows.Forms.MessageBox.Show(e.ToString());
+            }
 
             iTextSharp.text.Chunk hdrchunk = null;
             iTextSharp.text.Anchor anchor = null;
