@@ -161,7 +161,7 @@ namespace LMView.Tests
             foreach (string text in new[] { "|Cold Room Report|Example Pharma|", "|Cold room, first week.|", "|BATCH NAME : |BATCH 1   |",
                 "|START DATE AND TIME : |01-03-2026 22:00:00|", "|SERIAL No. : |LM000042|", "|Company : Example Pharma|Batch Name : BATCH 1|Serial No. : LM000042|",
                 "|Minimum|" + SERIAL + "Temperature (C) : Day 1 - 03:00:00|", "|" + SERIAL + "Temperature (C) : 9.00|", "|Average|" + SERIAL + "Temperature (C) : 5.00|",
-                "|Day 1 - 01:00:00|01:00:00|9|48.2|282.14|", "Page 3 of " })
+                "|Day 1 - 01:00:00|01:00:00|9|48.2|282.15|", "Page 3 of " })
                 Assert.Contains(text, sPdfText);
             string[] arrTicked = { "|CALIBRATION CERTIFICATE No. : |CAL-118|VALID UP TO : |31-01-2027|CERTIFYING AGENCY : |Metrology Lab|",
                 "|MKT (Activation Energy|100 kJ/mol)|" + SERIAL + "Temperature (C) : 5.44|",

@@ -84,7 +84,7 @@ namespace LMView.Tests
             Assert.Equal(new[] { "Day 1 - 22:00:00", "Day 1 - 00:00:00", "Day 1 - 21:00:00", "Day 2 - 22:00:00" },
                 new[] { 0, 2, 23, 24 }.Select(i => readings.Rows[i]["Day And Time(HH:mm:ss)"].ToString()));
             Assert.Equal("02-03-2026 00:00:00", readings.Rows[2]["Datetime"]);
-            Assert.Equal(new[] { "2.51", "36.52", "275.65" },
+            Assert.Equal(new[] { "2.51", "36.52", "275.66" },
                 new[] { "Temperature (C)", "Temperature (F)", "Temperature (K)" }.Select(c => readings.Rows[1][SERIAL + c].ToString()));
         }
 
@@ -110,7 +110,7 @@ namespace LMView.Tests
             LMView window = openWindow();
             Assert.Equal(new[] { "A1", "R1", "A3", "R3", "A1" }, column(window.tagDataTable, "Tag Name"));
             DataRow first = window.tagDataTable.Rows[0];
-            Assert.Equal(new[] { "Day 1 - 00:00:00", "9", "48.2", "282.14", "ALARM 1 SET" },
+            Assert.Equal(new[] { "Day 1 - 00:00:00", "9", "48.2", "282.15", "ALARM 1 SET" },
                 new[] { "Day And Time(HH:mm:ss)", SERIAL + "Temperature (C)", SERIAL + "Temperature (F)", SERIAL + "Temperature (K)", "Remarks" }.Select(c => first[c].ToString()));
 
             setWindow(window, 4, 5);
@@ -125,7 +125,7 @@ namespace LMView.Tests
             Assert.Equal(new[] { "Day 1 - 03:00:00", "1.00", "Day 1 - 00:00:00", "9.00", "5.80", "6.31" },
                 column(window.minMaxDataTable, SERIAL + "Temperature (C)"));
             // MKT comes from the Celsius readings, shown in each column's unit.
-            Assert.Equal(new[] { "43.36", "279.45" }, new[] { "Temperature (F)", "Temperature (K)" }.Select(c => window.minMaxDataTable.Rows[5][SERIAL + c].ToString()));
+            Assert.Equal(new[] { "43.36", "279.46" }, new[] { "Temperature (F)", "Temperature (K)" }.Select(c => window.minMaxDataTable.Rows[5][SERIAL + c].ToString()));
             Assert.Equal(new[] { "8", "6", "2" }, column(window.alarmDataTable, SERIAL + "Temperature (C)"));
             Assert.Equal(10, window.mktDataTable.Rows.Count);
 
@@ -221,7 +221,7 @@ namespace LMView.Tests
             Assert.Equal("Batch Name,BATCH 1   ", arrLines[0]);
             Assert.Equal("", arrLines[7]);
             Assert.Equal("Datetime, Day And Time(HH:mm:ss), LM000042 Temperature (C), LM000042 Temperature (F), LM000042 Temperature (K), ", arrLines[8]);
-            Assert.Equal("01-03-2026 22:00:00,Day 1 - 22:00:00,5,41,278.14", arrLines[9]);
+            Assert.Equal("01-03-2026 22:00:00,Day 1 - 22:00:00,5,41,278.15", arrLines[9]);
             Assert.Equal(new[] { "", "" }, arrLines.Skip(19).Take(2));
             Assert.Equal(new[] { "Minimum,", ",", "Maximum,", ",", "Average,", "MKT," }, arrLines.Skip(21).Select(l => l.Substring(0, l.IndexOf(',') + 1)));
             Assert.StartsWith("MKT,6.31,", arrLines[26]);
@@ -254,7 +254,7 @@ namespace LMView.Tests
 
             LittleMasterDataTable table = new LittleMasterDataTable(fileData);
 
-            Assert.Equal(new object[] { 25.0, 50.0, 77.0, 298.14, 14.05 }, new[] { 1, 2, 3, 4, 5 }.Select(c => table.getValueAt(0, 0, c)));
+            Assert.Equal(new object[] { 25.0, 50.0, 77.0, 298.15, 14.05 }, new[] { 1, 2, 3, 4, 5 }.Select(c => table.getValueAt(0, 0, c)));
         }
     }
 }

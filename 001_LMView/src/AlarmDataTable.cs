@@ -44,9 +44,9 @@ namespace LMView
         double RH;
 
         /// <summary>
-        /// K converts Celsius to Kelvin here. The same 273.14 is used again in the Kelvin column.
+        /// K converts Celsius to Kelvin here. The same 273.15 is used again in the Kelvin column.
         /// </summary>
-        double K = 273.14; // this value is in Kelvin 
+        double K = 273.15; // this value is in Kelvin 
         int B = 5420; // this value is in Kelvin 
 
 
@@ -171,14 +171,14 @@ namespace LMView
                              return double.Parse(String.Format("{0:0.00}", tempC));
                     case TEMPERATURE_DEGK_FIELD:
                              tempC = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD);
-                             // Converts to Kelvin: 25.00 C gives 298.14, which rounds to 298.1.
-                             tempC = tempC + 273.14;
+                             // Converts to Kelvin: 25.00 C gives 298.15, which rounds to 298.2.
+                             tempC = tempC + 273.15;
                              tempC = (Math.Round(tempC * 10)) / 10;
                              return double.Parse(String.Format("{0:0.00}", tempC));
 
                     case DEW_POINT_DEGC_FIELD:
                         // Dew point = 1 / (1/(T+K) - ln(RH)/B) - K, with RH as a fraction. For 25
-                        // C and 50 %RH: 1/298.14 + 0.6931/5420 = 0.003482, which inverts to about
+                        // C and 50 %RH: 1/298.15 + 0.6931/5420 = 0.003482, which inverts to about
                         // 287.2 K, or about 14 C.
                         numerator = 1;
 

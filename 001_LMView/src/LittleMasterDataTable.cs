@@ -34,9 +34,9 @@ namespace LMView
         private double[] hum = null;
         /// <summary>
         /// Offset added to Celsius for the Kelvin column and the dew-point formula, e.g. 25 gives
-        /// 298.14.
+        /// 298.15.
         /// </summary>
-        double K=273.14;
+        double K=273.15;
         /// <summary>
         /// Divisor of ln(RH) in the dew-point formula; together with K it sets the dew-point
         /// result.
@@ -217,14 +217,14 @@ namespace LMView
                             return Constants.GetFormatedValue(value); 
 
                     case TEMPERATURE_DEGK_FIELD:                      // Temperature1
-                            value = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD ) + 273.14;
+                            value = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD ) + 273.15;
                             return Constants.GetFormatedValue(value); 
 
 
 
-                    // Dew point = 1 / (1/(T+K) - ln(RH/100)/B) - K. For T=25 and RH=50: 1/298.14 =
-                    // 0.0033541, ln 0.5 / 5420 = -0.0001279, 1/0.0034820 = 287.19, and 287.19 -
-                    // 273.14 = 14.05.
+                    // Dew point = 1 / (1/(T+K) - ln(RH/100)/B) - K. For T=25 and RH=50: 1/298.15 =
+                    // 0.0033540, ln 0.5 / 5420 = -0.0001279, 1/0.0034819 = 287.20, and 287.20 -
+                    // 273.15 = 14.05.
                     case DEW_POINT_DEGC_FIELD:             //Dew Point1
                         numerator = 1;
                         midNumerator1 = 1;

@@ -276,7 +276,7 @@ namespace LMView
                 case TEMPERATURE_DEGF_FIELD:
                     return dataValue * 1.8 + 32;
                 case TEMPERATURE_DEGK_FIELD:
-                    return dataValue + 273.14;
+                    return dataValue + 273.15;
                 default:
                     return dataValue;
             }

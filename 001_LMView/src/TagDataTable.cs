@@ -261,14 +261,14 @@ namespace LMView
                         if (!(retVal is Double))
                             return retVal;
 
-                        // Worked example: 25 C gives 25 + 273.14 = 298.14.
-                        formated_value = (Double)retVal + 273.14;
+                        // Worked example: 25 C gives 25 + 273.15 = 298.15.
+                        formated_value = (Double)retVal + 273.15;
                         formated_value = (Math.Round(formated_value * 100.0)) / 100.0;
                         return Constants.GetFormatedValue(formated_value);
 
                     case DEW_POINT_DEGC_FIELD:
                         retVal = null;
-                        double K = 273.14;
+                        double K = 273.15;
                         double B = 5420;
                         double dewPoint;
                         double dewPoint1;
@@ -296,7 +296,7 @@ namespace LMView
                         return Constants.GetFormatedValue(dewPoint);
 
                     case DEW_POINT_DEGF_FIELD:
-                        double K1 = 273.14;
+                        double K1 = 273.15;
                         double B1 = 5420;
                         double dewPoint2, dewPoint3;
                         double T1, RH2, RH3;
