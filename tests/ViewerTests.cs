@@ -245,16 +245,20 @@ namespace LMView.Tests
         }
 
         [Fact]
-        public void Readings_FahrenheitKelvinAndDewPointFromCelsiusAndHumidity()
+        public void FahrenheitKelvinAndDewPointFromCelsiusAndHumidity_InReadingsTagsAndAlarmLimits()
         {
             LittleMasterFileData fileData = openWindow().littleMasterFileData;
             LMDevice device = fileData.getLMDevices()[0];
             device.BatchData = new List<double[]> { new[] { 25.0 }, new[] { 50.0 } };
             device.BatchDateTime = new[] { Start };
+            device.TaggedData = new List<BatchData> { new BatchData { TagValue = "25", HumValue = 50, DataTime = Start } };
 
             LittleMasterDataTable table = new LittleMasterDataTable(fileData);
 
-            Assert.Equal(new object[] { 25.0, 50.0, 77.0, 298.15, 14.05 }, new[] { 1, 2, 3, 4, 5 }.Select(c => table.getValueAt(0, 0, c)));
+            Assert.Equal(new object[] { 25.0, 50.0, 77.0, 298.15, 14.05, 57.29 }, new[] { 1, 2, 3, 4, 5, 6 }.Select(c => table.getValueAt(0, 0, c)));
+            // A tag's dew point in C and F, and alarm limit 1 (8 C) with the humidity at its row.
+            Assert.Equal(new object[] { 14.05, 57.29 }, new[] { 6, 7 }.Select(c => new TagDataTable(fileData).getValueAt(0, c)));
+            Assert.Equal(new object[] { 50.0, -1.8, 28.8 }, new[] { 2, 5, 6 }.Select(c => new AlarmDataTable(fileData).getValueAt(0, 0, c)));
         }
     }
 }

@@ -162,6 +162,9 @@ namespace LMView
                             return double.Parse(String.Format("{0:0.00}", lstLMDevice[iDeviceNo].BatchConfiguration.getAlarmTemp2()));
                         else
                             return double.Parse(String.Format("{0:0.00}", lstLMDevice[iDeviceNo].BatchConfiguration.getAlarmTemp3()));
+                    case HUMIDITY_FIELD:
+                        // Humidity is the device's second channel, as in LittleMasterDataTable.
+                        return double.Parse(String.Format("{0:0.00}", lstLMDevice[iDeviceNo].BatchData[1][row]));
                     case TEMPERATURE_DEGF_FIELD:
                          tempC = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD);
                              // Converts to Fahrenheit, rounded to one decimal: 25.00 C gives 77.0
@@ -211,11 +214,12 @@ namespace LMView
                         return double.Parse(String.Format("{0:0.00}", dewPoint));
 
                     case DEW_POINT_DEGF_FIELD:
+                        // The formula takes Celsius; its result is then converted to Fahrenheit.
                         numerator = 1;
 
                         midNumerator1 = 1;
 
-                        T = ((double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGF_FIELD));
+                        T = ((double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD));
 
                         midDenominator1 = T + K;
 
@@ -233,7 +237,7 @@ namespace LMView
 
                         dewPoint1 = numerator / denominator;
 
-                        dewPoint = dewPoint1 - K;
+                        dewPoint = (dewPoint1 - K) * 1.8 + 32;
 
                         dewPoint = (Math.Round(dewPoint * 10)) / 10;
 

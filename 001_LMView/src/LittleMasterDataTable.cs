@@ -245,12 +245,12 @@ namespace LMView
                         return Constants.GetFormatedValue(dewPoint); 
 
 
-                    // This branch takes its temperature from the Fahrenheit field and otherwise
-                    // uses the same steps as the Celsius branch.
+                    // This branch uses the same steps as the Celsius branch, from the Celsius
+                    // temperature, and converts the result to Fahrenheit.
                     case DEW_POINT_DEGF_FIELD:             //Dew Point2
                         numerator = 1;
                         midNumerator1 = 1;
-                        T = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGF_FIELD );
+                        T = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD );
                         midDenominator1 = T + K;
                         middleValue1 = midNumerator1 / midDenominator1;
 
@@ -260,7 +260,7 @@ namespace LMView
                         middleValue2 = midNumerator2 / B;
                         denominator = middleValue1 - middleValue2;
                         dewPoint1 = numerator / denominator;
-                        dewPoint = dewPoint1 - K;
+                        dewPoint = (dewPoint1 - K) * 1.8 + 32;
 
                         return Constants.GetFormatedValue(dewPoint); 
 

@@ -238,7 +238,7 @@ namespace LMView
                         else return lstTaggedData[row].TagValue;
 
                     case HUMIDITY_FIELD:
-                        return lstTaggedData[row].TagValue;
+                        return lstTaggedData[row].HumValue;
 
                     case REMARKS:
                         return lstTaggedData[row].Remark;
@@ -303,7 +303,8 @@ namespace LMView
 
                         numerator = 1;
                         midNumerator1 = 1;
-                        T1 = (Double)getValueAt(row, TEMPERATURE_DEGF_FIELD);
+                        // As in the Celsius branch, converted to Fahrenheit at the end.
+                        T1 = (Double)getValueAt(row, TEMPERATURE_DEGC_FIELD);
                         midDenominator1 = T1 + K1;
                         middleValue1 = midNumerator1 / midDenominator1;
                         RH2 = (Double)getValueAt(row, HUMIDITY_FIELD);
@@ -313,7 +314,7 @@ namespace LMView
                         denominator = middleValue1 - middleValue2;
                         dewPoint3 = numerator / denominator;
 
-                        dewPoint2 = dewPoint3 - K1;
+                        dewPoint2 = (dewPoint3 - K1) * 1.8 + 32;
                         dewPoint2 = (Math.Round(dewPoint2 * 100.0)) / 100.0;
                         return Constants.GetFormatedValue(dewPoint2);
                     case HIDDEN_DATETIME_FIELD:
