@@ -260,5 +260,20 @@ namespace LMView.Tests
             Assert.Equal(new object[] { 14.05, 57.29 }, new[] { 6, 7 }.Select(c => new TagDataTable(fileData).getValueAt(0, c)));
             Assert.Equal(new object[] { 50.0, -1.8, 28.8 }, new[] { 2, 5, 6 }.Select(c => new AlarmDataTable(fileData).getValueAt(0, 0, c)));
         }
+
+        [Fact]
+        public void AlarmTable_LoadsWithItsDateColumn_AndSaysWhenItCannotBeLoaded()
+        {
+            AlarmDataTable alarms = new AlarmDataTable(openWindow().littleMasterFileData);
+            alarms.initColumnList();
+            alarms.setColumnList(0);
+            alarms.setColumnList(1);
+            alarms.Columns.Add(SERIAL + "Day And Time(HH:mm:ss)");
+
+            Assert.Contains(TestSupport.closeModalBoxes(alarms.loadDataTable), b => b.Contains("alarm table cannot be loaded"));
+            alarms.Columns.Add(SERIAL + "Temperature (C)");
+            Assert.Empty(TestSupport.closeModalBoxes(alarms.loadDataTable));
+            Assert.Equal(new[] { "8", "6", "2" }, column(alarms, SERIAL + "Temperature (C)"));
+        }
     }
 }

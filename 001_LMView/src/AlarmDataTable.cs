@@ -265,8 +265,10 @@ namespace LMView
                         {
                             // Column names join the device serial number and the column title with
                             // a newline. Columns with those names must already exist in the table.
+                            // The date and time is written as it is; every other field is a number.
+                            Object value = this.getValueAt(k, iRow, columnList[j]);
                             row[lmDevice.SerialNumber + "\n" + getColumnName(columnList[j])] 
-                                 = (double.Parse(String.Format("{0:F}",this.getValueAt(k,iRow, columnList[j]))));
+                                 = columnList[j] == DATE_AND_TIME_FIELD ? (value ?? DBNull.Value) : (double.Parse(String.Format("{0:F}", value)));
            		        }
 			        }
                     Rows.Add(row);
@@ -274,7 +276,8 @@ namespace LMView
             }
             catch (Exception ex) 
             {
-                 
+                Logger.Log("AlarmDataTable @ loadDataTable Exception : " + ex.ToString());
+                MyMessageBox.ShowBox("The alarm table cannot be loaded.\n" + ex.Message, "Alarm Table", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Error);
             }
         }
     }

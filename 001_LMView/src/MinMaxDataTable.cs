@@ -313,7 +313,11 @@ namespace LMView
                     this.Rows.Add(dataRow);
                 }
             }
-            catch (Exception ex) { };
+            catch (Exception ex)
+            {
+                Logger.Log("MinMaxDataTable @ loadDataTable Exception : " + ex.ToString());
+                MyMessageBox.ShowBox("The statistics cannot be loaded.\n" + ex.Message, "Statistics", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Error);
+            }
         }
         /// <summary>
         /// get and format minimum value
