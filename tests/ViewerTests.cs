@@ -275,5 +275,18 @@ namespace LMView.Tests
             Assert.Empty(TestSupport.closeModalBoxes(alarms.loadDataTable));
             Assert.Equal(new[] { "8", "6", "2" }, column(alarms, SERIAL + "Temperature (C)"));
         }
+
+        [Fact]
+        public void ReadingsAndMKT_WithNoDeviceEnabled_HaveNoRows()
+        {
+            LittleMasterFileData fileData = openWindow().littleMasterFileData;
+            fileData.getLMDevices()[0].Enable = false;
+            LittleMasterDataTable readings = new LittleMasterDataTable(fileData);
+            readings.initColumnList();
+            MKTDataTable mkt = new MKTDataTable(fileData);
+
+            Assert.Empty(TestSupport.closeModalBoxes(() => { readings.loadDataTable(); mkt.loadDataTable(); }));
+            Assert.Equal(0, readings.Rows.Count + mkt.Rows.Count);
+        }
     }
 }

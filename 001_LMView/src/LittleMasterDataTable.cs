@@ -297,11 +297,12 @@ namespace LMView
 
         /// <summary>
         /// Rows are limited to the shortest device so that every device has a value at each row
-        /// index. As a side effect, date is set to the timestamps of that device.
+        /// index; with no devices there are no rows. As a side effect, date is set to the
+        /// timestamps of that device.
         /// </summary>
         public int getDataLength()
         {
-            int minDataLength = Int32.MaxValue;
+            int minDataLength = lstLMDevice.Count > 0 ? Int32.MaxValue : 0;
             int ntempLength = 0;
 
             foreach (LMDevice lmDevice in lstLMDevice)

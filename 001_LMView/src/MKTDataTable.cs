@@ -46,8 +46,8 @@ namespace LMView
         public int getDataLength()
         {
             // The shortest device decides the row count, so every device has a value at each row
-            // index. With no devices, this returns Int32.MaxValue.
-            int iMin = Int32.MaxValue;
+            // index. With no devices there are no rows.
+            int iMin = lstLMDevice.Count > 0 ? Int32.MaxValue : 0;
             foreach (var lmDevice in lstLMDevice)
             {
                 int ctr = lmDevice.getBatchDataCount();
