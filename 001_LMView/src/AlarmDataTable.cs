@@ -44,9 +44,9 @@ namespace LMView
         double RH;
 
         /// <summary>
-        /// K converts Celsius to Kelvin here. The same 273.14 is used again in the Kelvin column.
+        /// K converts Celsius to Kelvin here. The same 273.15 is used again in the Kelvin column.
         /// </summary>
-        double K = 273.14; // this value is in Kelvin 
+        double K = 273.15; // this value is in Kelvin 
         int B = 5420; // this value is in Kelvin 
 
 
@@ -162,6 +162,9 @@ namespace LMView
                             return double.Parse(String.Format("{0:0.00}", lstLMDevice[iDeviceNo].BatchConfiguration.getAlarmTemp2()));
                         else
                             return double.Parse(String.Format("{0:0.00}", lstLMDevice[iDeviceNo].BatchConfiguration.getAlarmTemp3()));
+                    case HUMIDITY_FIELD:
+                        // Humidity is the device's second channel, as in LittleMasterDataTable.
+                        return double.Parse(String.Format("{0:0.00}", lstLMDevice[iDeviceNo].BatchData[1][row]));
                     case TEMPERATURE_DEGF_FIELD:
                          tempC = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD);
                              // Converts to Fahrenheit, rounded to one decimal: 25.00 C gives 77.0
@@ -171,14 +174,14 @@ namespace LMView
                              return double.Parse(String.Format("{0:0.00}", tempC));
                     case TEMPERATURE_DEGK_FIELD:
                              tempC = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD);
-                             // Converts to Kelvin: 25.00 C gives 298.14, which rounds to 298.1.
-                             tempC = tempC + 273.14;
+                             // Converts to Kelvin: 25.00 C gives 298.15, which rounds to 298.2.
+                             tempC = tempC + 273.15;
                              tempC = (Math.Round(tempC * 10)) / 10;
                              return double.Parse(String.Format("{0:0.00}", tempC));
 
                     case DEW_POINT_DEGC_FIELD:
                         // Dew point = 1 / (1/(T+K) - ln(RH)/B) - K, with RH as a fraction. For 25
-                        // C and 50 %RH: 1/298.14 + 0.6931/5420 = 0.003482, which inverts to about
+                        // C and 50 %RH: 1/298.15 + 0.6931/5420 = 0.003482, which inverts to about
                         // 287.2 K, or about 14 C.
                         numerator = 1;
 
@@ -211,11 +214,12 @@ namespace LMView
                         return double.Parse(String.Format("{0:0.00}", dewPoint));
 
                     case DEW_POINT_DEGF_FIELD:
+                        // The formula takes Celsius; its result is then converted to Fahrenheit.
                         numerator = 1;
 
                         midNumerator1 = 1;
 
-                        T = ((double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGF_FIELD));
+                        T = ((double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD));
 
                         midDenominator1 = T + K;
 
@@ -233,7 +237,7 @@ namespace LMView
 
                         dewPoint1 = numerator / denominator;
 
-                        dewPoint = dewPoint1 - K;
+                        dewPoint = (dewPoint1 - K) * 1.8 + 32;
 
                         dewPoint = (Math.Round(dewPoint * 10)) / 10;
 
@@ -261,8 +265,10 @@ namespace LMView
                         {
                             // Column names join the device serial number and the column title with
                             // a newline. Columns with those names must already exist in the table.
+                            // The date and time is written as it is; every other field is a number.
+                            Object value = this.getValueAt(k, iRow, columnList[j]);
                             row[lmDevice.SerialNumber + "\n" + getColumnName(columnList[j])] 
-                                 = (double.Parse(String.Format("{0:F}",this.getValueAt(k,iRow, columnList[j]))));
+                                 = columnList[j] == DATE_AND_TIME_FIELD ? (value ?? DBNull.Value) : (double.Parse(String.Format("{0:F}", value)));
            		        }
 			        }
                     Rows.Add(row);
@@ -270,7 +276,8 @@ namespace LMView
             }
             catch (Exception ex) 
             {
-                 
+                Logger.Log("AlarmDataTable @ loadDataTable Exception : " + ex.ToString());
+                MyMessageBox.ShowBox("The alarm table cannot be loaded.\n" + ex.Message, "Alarm Table", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Error);
             }
         }
     }

@@ -34,9 +34,9 @@ namespace LMView
         private double[] hum = null;
         /// <summary>
         /// Offset added to Celsius for the Kelvin column and the dew-point formula, e.g. 25 gives
-        /// 298.14.
+        /// 298.15.
         /// </summary>
-        double K=273.14;
+        double K=273.15;
         /// <summary>
         /// Divisor of ln(RH) in the dew-point formula; together with K it sets the dew-point
         /// result.
@@ -217,14 +217,14 @@ namespace LMView
                             return Constants.GetFormatedValue(value); 
 
                     case TEMPERATURE_DEGK_FIELD:                      // Temperature1
-                            value = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD ) + 273.14;
+                            value = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD ) + 273.15;
                             return Constants.GetFormatedValue(value); 
 
 
 
-                    // Dew point = 1 / (1/(T+K) - ln(RH/100)/B) - K. For T=25 and RH=50: 1/298.14 =
-                    // 0.0033541, ln 0.5 / 5420 = -0.0001279, 1/0.0034820 = 287.19, and 287.19 -
-                    // 273.14 = 14.05.
+                    // Dew point = 1 / (1/(T+K) - ln(RH/100)/B) - K. For T=25 and RH=50: 1/298.15 =
+                    // 0.0033540, ln 0.5 / 5420 = -0.0001279, 1/0.0034819 = 287.20, and 287.20 -
+                    // 273.15 = 14.05.
                     case DEW_POINT_DEGC_FIELD:             //Dew Point1
                         numerator = 1;
                         midNumerator1 = 1;
@@ -245,12 +245,12 @@ namespace LMView
                         return Constants.GetFormatedValue(dewPoint); 
 
 
-                    // This branch takes its temperature from the Fahrenheit field and otherwise
-                    // uses the same steps as the Celsius branch.
+                    // This branch uses the same steps as the Celsius branch, from the Celsius
+                    // temperature, and converts the result to Fahrenheit.
                     case DEW_POINT_DEGF_FIELD:             //Dew Point2
                         numerator = 1;
                         midNumerator1 = 1;
-                        T = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGF_FIELD );
+                        T = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD );
                         midDenominator1 = T + K;
                         middleValue1 = midNumerator1 / midDenominator1;
 
@@ -260,7 +260,7 @@ namespace LMView
                         middleValue2 = midNumerator2 / B;
                         denominator = middleValue1 - middleValue2;
                         dewPoint1 = numerator / denominator;
-                        dewPoint = dewPoint1 - K;
+                        dewPoint = (dewPoint1 - K) * 1.8 + 32;
 
                         return Constants.GetFormatedValue(dewPoint); 
 
@@ -297,11 +297,12 @@ namespace LMView
 
         /// <summary>
         /// Rows are limited to the shortest device so that every device has a value at each row
-        /// index. As a side effect, date is set to the timestamps of that device.
+        /// index; with no devices there are no rows. As a side effect, date is set to the
+        /// timestamps of that device.
         /// </summary>
         public int getDataLength()
         {
-            int minDataLength = Int32.MaxValue;
+            int minDataLength = lstLMDevice.Count > 0 ? Int32.MaxValue : 0;
             int ntempLength = 0;
 
             foreach (LMDevice lmDevice in lstLMDevice)

@@ -276,7 +276,7 @@ namespace LMView
                 case TEMPERATURE_DEGF_FIELD:
                     return dataValue * 1.8 + 32;
                 case TEMPERATURE_DEGK_FIELD:
-                    return dataValue + 273.14;
+                    return dataValue + 273.15;
                 default:
                     return dataValue;
             }
@@ -313,7 +313,11 @@ namespace LMView
                     this.Rows.Add(dataRow);
                 }
             }
-            catch (Exception ex) { };
+            catch (Exception ex)
+            {
+                Logger.Log("MinMaxDataTable @ loadDataTable Exception : " + ex.ToString());
+                MyMessageBox.ShowBox("The statistics cannot be loaded.\n" + ex.Message, "Statistics", MyMessageBox.MyMessageButtons.OK, MyMessageBox.MyMessageIcon.Error);
+            }
         }
         /// <summary>
         /// get and format minimum value

@@ -238,7 +238,7 @@ namespace LMView
                         else return lstTaggedData[row].TagValue;
 
                     case HUMIDITY_FIELD:
-                        return lstTaggedData[row].TagValue;
+                        return lstTaggedData[row].HumValue;
 
                     case REMARKS:
                         return lstTaggedData[row].Remark;
@@ -261,14 +261,14 @@ namespace LMView
                         if (!(retVal is Double))
                             return retVal;
 
-                        // Worked example: 25 C gives 25 + 273.14 = 298.14.
-                        formated_value = (Double)retVal + 273.14;
+                        // Worked example: 25 C gives 25 + 273.15 = 298.15.
+                        formated_value = (Double)retVal + 273.15;
                         formated_value = (Math.Round(formated_value * 100.0)) / 100.0;
                         return Constants.GetFormatedValue(formated_value);
 
                     case DEW_POINT_DEGC_FIELD:
                         retVal = null;
-                        double K = 273.14;
+                        double K = 273.15;
                         double B = 5420;
                         double dewPoint;
                         double dewPoint1;
@@ -296,14 +296,15 @@ namespace LMView
                         return Constants.GetFormatedValue(dewPoint);
 
                     case DEW_POINT_DEGF_FIELD:
-                        double K1 = 273.14;
+                        double K1 = 273.15;
                         double B1 = 5420;
                         double dewPoint2, dewPoint3;
                         double T1, RH2, RH3;
 
                         numerator = 1;
                         midNumerator1 = 1;
-                        T1 = (Double)getValueAt(row, TEMPERATURE_DEGF_FIELD);
+                        // As in the Celsius branch, converted to Fahrenheit at the end.
+                        T1 = (Double)getValueAt(row, TEMPERATURE_DEGC_FIELD);
                         midDenominator1 = T1 + K1;
                         middleValue1 = midNumerator1 / midDenominator1;
                         RH2 = (Double)getValueAt(row, HUMIDITY_FIELD);
@@ -313,7 +314,7 @@ namespace LMView
                         denominator = middleValue1 - middleValue2;
                         dewPoint3 = numerator / denominator;
 
-                        dewPoint2 = dewPoint3 - K1;
+                        dewPoint2 = (dewPoint3 - K1) * 1.8 + 32;
                         dewPoint2 = (Math.Round(dewPoint2 * 100.0)) / 100.0;
                         return Constants.GetFormatedValue(dewPoint2);
                     case HIDDEN_DATETIME_FIELD:

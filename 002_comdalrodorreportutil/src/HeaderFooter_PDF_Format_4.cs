@@ -179,7 +179,7 @@ namespace com.dalrodor.reportutil
                     chnk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
 
                 cell = new PdfPCell(new Phrase(chnk));
-                cell.HorizontalAlignment = Element.ALIGN_LEFT;
+                cell.HorizontalAlignment = Element.ALIGN_CENTER;
                 cell.Border = Rectangle.NO_BORDER;
                 cell.PaddingTop = 5f;
                 pTable.AddCell(cell);
@@ -192,7 +192,7 @@ namespace com.dalrodor.reportutil
             {
                 chnk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
                 cell = new PdfPCell(new Phrase(chnk));
-                cell.HorizontalAlignment = Element.ALIGN_LEFT;
+                cell.HorizontalAlignment = Element.ALIGN_CENTER;
                 cell.Border = Rectangle.NO_BORDER;
                 cell.PaddingTop = 5f;
                 pTable.AddCell(cell);
