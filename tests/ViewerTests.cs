@@ -146,6 +146,10 @@ namespace LMView.Tests
 
             GraphPane pane = window.zedGraph.GraphPane;
             Assert.Equal(new[] { 8.0, 6.0, 2.0 }, pane.GraphObjList.OfType<LineObj>().Select(l => l.Location.Y));
+            // As drawn, the bands fill the Y scale between the lines: 6 down to 2, and 8 down to 6.
+            window.zedGraph.GetImage();
+            Assert.Equal(new[] { 6.0, 2.0, 8.0, 6.0 }, pane.GraphObjList.OfType<BoxObj>().Select(b => b.Location.TransformRect(pane))
+                .SelectMany(r => new[] { r.Top, r.Bottom }).Select(y => Math.Round(pane.YAxis.Scale.ReverseTransform(y), 1)));
             window.lineChart.setAlarmOff();
             Assert.Empty(pane.GraphObjList);
 

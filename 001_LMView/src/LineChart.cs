@@ -679,16 +679,17 @@ namespace LMView
             bool curveIsY2Axis = curveItem?.IsY2Axis ?? false;
             string curveLabelText = !string.IsNullOrWhiteSpace(curveItem?.Label?.Text) ? curveItem?.Label.Text : combineDataDataTable.Columns[iColNo].Caption;
 
-            // This band spans from m down to l. The next band spans from u down to m. Both are
-            // drawn behind the curves and clipped to the chart area.
+            // This band spans from m down to l. The next band spans from u down to m. Both span
+            // the chart's width on the curve's axis scale, behind the curves and clipped to the
+            // chart area.
             BoxObj gISafity1 = new BoxObj(0, m, 1, m - l, Color.Empty, Color.FromArgb(150, Color.LightGray));
             gISafity1.Fill = new Fill(Color.Beige, Color.Beige, 45f);
             gISafity1.ZOrder = ZOrder.E_BehindCurves;
             gISafity1.IsClippedToChartRect = true;
             if (curveIsY2Axis)
-                gISafity1.Location.CoordinateFrame = CoordType.XPaneFractionYChartFraction;
+                gISafity1.Location.CoordinateFrame = CoordType.XChartFractionY2Scale;
             else
-                gISafity1.Location.CoordinateFrame = CoordType.XChartFractionYPaneFraction;
+                gISafity1.Location.CoordinateFrame = CoordType.XChartFractionYScale;
             graphPane.GraphObjList.Add(gISafity1);
             BoxObj graphArea1 = new BoxObj(0, u, 1, u - m, Color.Empty, Color.FromArgb(150, Color.LimeGreen));
             
@@ -696,9 +697,9 @@ namespace LMView
             graphArea1.ZOrder = ZOrder.E_BehindCurves;
             graphArea1.IsClippedToChartRect = true;
             if (curveIsY2Axis)
-                graphArea1.Location.CoordinateFrame = CoordType.XPaneFractionYChartFraction;
+                graphArea1.Location.CoordinateFrame = CoordType.XChartFractionY2Scale;
             else
-                graphArea1.Location.CoordinateFrame = CoordType.XChartFractionYPaneFraction;
+                graphArea1.Location.CoordinateFrame = CoordType.XChartFractionYScale;
             graphPane.GraphObjList.Add(graphArea1);
 
 
