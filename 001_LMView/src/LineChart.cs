@@ -120,7 +120,7 @@ namespace LMView
         /// <summary>
         /// Each row is read as column 0 label, column 1 timestamp, column 2 temperature, column 3
         /// marker. The timestamp is parsed with dateTimeFormat under the invariant culture, and a
-        /// mismatch throws. Errors are only logged, so a bad row leaves the chart with no series.
+        /// mismatch throws. An error is logged and passed on to the constructor, which shows it.
         /// </summary>
         private void makeSeries()
         {
@@ -186,11 +186,12 @@ namespace LMView
                 series3.Line.Width = 1f;
                 series3.Line.IsVisible = true;
                 lineItems.Add(series3);
-                lstSeriesInfo.Add(new SeriesInfo().Name("Alarm Reset").Color(Color.Red));
+                lstSeriesInfo.Add(new SeriesInfo().Name("Alarm Reset").Color(Color.Green));
             }
             catch (Exception e)
             {
                 Logger.Log("LineChart @ makeSeries() Exception : " + e.ToString());
+                throw;
             }
         }
 
@@ -641,8 +642,11 @@ namespace LMView
             if (!form.isActionCanceled())
             {
                 lineItems = form.getLineItems().ToList();
+                for (int i = 0; i < lineItems.Count; i++)
+                    lstSeriesInfo[i].IsOnY2Axis(lineItems[i].IsY2Axis);
                 setAllAxis();
             }
+            form.Dispose();
         }
 
         //code for retrun all  linechart Items to active Series marker
@@ -653,9 +657,9 @@ namespace LMView
 
 
         /// <summary>
-        /// The parameter is incremented, so iColNo-1 indexes the alarm table and iColNo indexes the
-        /// data table. Passing 0 reads alarm column 0 and data column 1. Alarm rows 0, 1 and 2 are
-        /// read as u, m and l.
+        /// The parameter is incremented, so iColNo-1 indexes the alarm table and iColNo+1 indexes
+        /// the data table, past its label and timestamp columns. Passing 0 reads alarm column 0 and
+        /// data column 2, the temperature. Alarm rows 0, 1 and 2 are read as u, m and l.
         /// </summary>
         public void setAlarmOn7_4(int iColNo)
         {
@@ -675,9 +679,9 @@ namespace LMView
             setAllAxis();
             // The curve is matched by a label containing the column caption. If none matches, it
             // is treated as a Y-axis curve.
-            CurveItem curveItem = graphPane.CurveList.FirstOrDefault(ci => ci.Label.Text.Contains(combineDataDataTable.Columns[iColNo].Caption));
+            CurveItem curveItem = graphPane.CurveList.FirstOrDefault(ci => ci.Label.Text.Contains(combineDataDataTable.Columns[iColNo + 1].Caption));
             bool curveIsY2Axis = curveItem?.IsY2Axis ?? false;
-            string curveLabelText = !string.IsNullOrWhiteSpace(curveItem?.Label?.Text) ? curveItem?.Label.Text : combineDataDataTable.Columns[iColNo].Caption;
+            string curveLabelText = !string.IsNullOrWhiteSpace(curveItem?.Label?.Text) ? curveItem?.Label.Text : combineDataDataTable.Columns[iColNo + 1].Caption;
 
             // This band spans from m down to l. The next band spans from u down to m. Both span
             // the chart's width on the curve's axis scale, behind the curves and clipped to the
@@ -704,20 +708,24 @@ namespace LMView
 
 
             double y1 = u;
-            // The threshold lines run from the current X scale min to max. After zooming X, they
-            // no longer reach the new edges until redrawn.
+            // The threshold lines run from the current X scale min to max, on the curve's axis
+            // scale like the bands. After zooming X, they no longer reach the new edges until
+            // redrawn.
             LineObj l1 = new LineObj(Color.Red, graphPane.XAxis.Scale.Min, y1, graphPane.XAxis.Scale.Max, y1);
             l1.IsClippedToChartRect = true;
+            if (curveIsY2Axis) l1.Location.CoordinateFrame = CoordType.AxisXY2Scale;
             graphPane.GraphObjList.Add(l1);
 
             double y2 = m;
             LineObj l2 = new LineObj(Color.Red, graphPane.XAxis.Scale.Min, y2, graphPane.XAxis.Scale.Max, y2);
             l2.IsClippedToChartRect = true;
+            if (curveIsY2Axis) l2.Location.CoordinateFrame = CoordType.AxisXY2Scale;
             graphPane.GraphObjList.Add(l2);
 
             double y3 = l;
             LineObj l3 = new LineObj(Color.Red, graphPane.XAxis.Scale.Min, y3, graphPane.XAxis.Scale.Max, y3);
             l3.IsClippedToChartRect = true;
+            if (curveIsY2Axis) l3.Location.CoordinateFrame = CoordType.AxisXY2Scale;
             graphPane.GraphObjList.Add(l3);
         }
 
@@ -833,15 +841,15 @@ namespace LMView
                 {
                     // On first run the current scale value is saved. Later runs apply the saved
                     // value.
-                    if (config.AppSettings.Settings["YAxisMin"] == null)
+                    if (config.AppSettings.Settings["Y2AxisMin"] == null)
                     {
-                        config.AppSettings.Settings.Add("YAxisMin", graphPane.Y2Axis.Scale.Min.ToString());
+                        config.AppSettings.Settings.Add("Y2AxisMin", graphPane.Y2Axis.Scale.Min.ToString());
                         config.Save(ConfigurationSaveMode.Full);
                     }
                     else
                     {
-                        double yAxisMin = Convert.ToDouble(config.AppSettings.Settings["YAxisMin"].Value);
-                        graphPane.Y2Axis.Scale.Min = yAxisMin;
+                        double y2AxisMin = Convert.ToDouble(config.AppSettings.Settings["Y2AxisMin"].Value);
+                        graphPane.Y2Axis.Scale.Min = y2AxisMin;
                     }
                 }
                 catch (Exception ex)
@@ -849,15 +857,15 @@ namespace LMView
                 }
                 try
                 {
-                    if (config.AppSettings.Settings["YAxisMax"] == null)
+                    if (config.AppSettings.Settings["Y2AxisMax"] == null)
                     {
-                        config.AppSettings.Settings.Add("YAxisMax", graphPane.Y2Axis.Scale.Max.ToString());
+                        config.AppSettings.Settings.Add("Y2AxisMax", graphPane.Y2Axis.Scale.Max.ToString());
                         config.Save(ConfigurationSaveMode.Full);
                     }
                     else
                     {
-                        double yAxisMax = Convert.ToDouble(config.AppSettings.Settings["YAxisMax"].Value);
-                        graphPane.Y2Axis.Scale.Max = yAxisMax;
+                        double y2AxisMax = Convert.ToDouble(config.AppSettings.Settings["Y2AxisMax"].Value);
+                        graphPane.Y2Axis.Scale.Max = y2AxisMax;
                     }
                 }
                 catch (Exception ex)
@@ -1007,7 +1015,7 @@ namespace LMView
                         }
                         else
                         {
-                            graphPane.YAxis.MajorGrid.IsVisible = false;
+                            graphPane.XAxis.MajorGrid.IsVisible = false;
                         }
                     }
 
