@@ -75,6 +75,7 @@ namespace LMView{
 
             showBatchData();
             frmAnalysis.ShowDialog();
+            frmAnalysis.Dispose();
         }
 
         public void showBatchData()
@@ -292,14 +293,14 @@ namespace LMView{
                                     }
                                 }
 
-                                // From the second period on, every status change writes the end
-                                // time to the latest entry. When going straight from Min to Max,
-                                // that is the entry just opened, so it gets the same start and
-                                // end.
-                                if (slNo != 1)
+                                // From the second period on, every status change out of Min or Max
+                                // writes the end time to the entry that was open: the latest one,
+                                // or the one before it when going straight from Min to Max or back.
+                                if (slNo != 1 && !oldStatus.Equals("In"))
                                 {
-                                    arrAnalysis_Data[j].endTime = tempDateTime;
-                                    arrAnalysis_Data[j].Intervel = new DateTime (tempDateTime.Ticks -  arrAnalysis_Data[j].startTime.Ticks).ToString(Constants.INTERVAL_FORMAT);
+                                    int k = newStatus.Equals("In") ? j : j - 1;
+                                    arrAnalysis_Data[k].endTime = tempDateTime;
+                                    arrAnalysis_Data[k].Intervel = new DateTime (tempDateTime.Ticks -  arrAnalysis_Data[k].startTime.Ticks).ToString(Constants.INTERVAL_FORMAT);
                                 }
                 }
                 oldStatus = newStatus;
