@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using iTextSharp.text.pdf;
 using LMView.Class;
@@ -192,6 +194,30 @@ namespace LMView.Tests
                 Assert.Equal("PNG", Encoding.ASCII.GetString(File.ReadAllBytes(sChart), 1, 3));
             Assert.Equal(bTicked ? new[] { lstPages.Count - 1 } : new int[0], Enumerable.Range(0, lstPages.Count).Where(i => lstPages[i].Contains("|IMAGE|")));
             Assert.Equal("5.36", window.minMaxTable().Rows[5]["LM000042\nTemperature (C)"]);
+        }
+
+        /// <summary>
+        /// The activation energy the dialog offers is read as written where the decimal separator
+        /// is a comma.
+        /// </summary>
+        [Fact]
+        public void GeneratePdfReport_OfferedActivationEnergyReadAsWrittenInACommaCulture()
+        {
+            string sPdf = Path.Combine(sFolder, "comma.pdf");
+            PDFReport frmPDFReport = openDialog(openWindow(), sPdf, "Cold Room Report", "Example Pharma");
+            ((ComboBox)frmPDFReport.Controls["cmbIsMKT"]).SelectedIndex = 0;
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                clickReport(frmPDFReport);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Contains("|MKT (Activation Energy|83.144 kJ/mol)|", string.Join("\n", TestSupport.readPdf(sPdf)).Replace("*", ""));
         }
 
         [Theory]
