@@ -237,7 +237,7 @@ namespace LMView
 
                         dewPoint1 = numerator / denominator;
 
-                        dewPoint = (dewPoint1 - K) * 1.8 + 32;
+                        dewPoint = Constants.GetUnitConvertedTempValue('F', dewPoint1 - K);
 
                         dewPoint = (Math.Round(dewPoint * 10)) / 10;
 

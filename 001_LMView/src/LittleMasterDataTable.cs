@@ -260,7 +260,7 @@ namespace LMView
                         middleValue2 = midNumerator2 / B;
                         denominator = middleValue1 - middleValue2;
                         dewPoint1 = numerator / denominator;
-                        dewPoint = (dewPoint1 - K) * 1.8 + 32;
+                        dewPoint = Constants.GetUnitConvertedTempValue('F', dewPoint1 - K);
 
                         return Constants.GetFormatedValue(dewPoint); 
 

@@ -314,7 +314,7 @@ namespace LMView
                         denominator = middleValue1 - middleValue2;
                         dewPoint3 = numerator / denominator;
 
-                        dewPoint2 = (dewPoint3 - K1) * 1.8 + 32;
+                        dewPoint2 = Constants.GetUnitConvertedTempValue('F', dewPoint3 - K1);
                         dewPoint2 = (Math.Round(dewPoint2 * 100.0)) / 100.0;
                         return Constants.GetFormatedValue(dewPoint2);
                     case HIDDEN_DATETIME_FIELD:
