@@ -59,9 +59,8 @@ namespace com.dalrodor.reportutil {
             chapter.NumberDepth = 0;
             Section section = chapter.AddSection("", 0);
 
-            // The table's rows are channels, and each one is written as one PDF row with one cell
-            // per column.
-            int channelCount = CustomDataTable.Rows.Count;
+            // Each row of the table is written as one PDF row with one cell per column.
+            int recordCount = CustomDataTable.Rows.Count;
             int recordColumnCount = CustomDataTable.Columns.Count;
 
             PdfPTable dataTable = new PdfPTable( recordColumnCount );
@@ -78,7 +77,7 @@ namespace com.dalrodor.reportutil {
 
             ReportFormat.createTableHeaders(dataTable, headers);
             int cellColorIndicator = 1;
-            for (int i = 0; i < channelCount; i++) {
+            for (int i = 0; i < recordCount; i++) {
                 Color cellColor = null;
                 // TAG rows are shaded gray and skip the banding counter, so the other rows are
                 // banded on every fifth one counting from 1.
@@ -89,7 +88,7 @@ namespace com.dalrodor.reportutil {
 
                 for (int j = 0; j < recordColumnCount; j++) {
                     String cellValue = CustomDataTable.Rows[i][j].ToString();
-                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
+                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
                 }
             } /* ENd of the for loop */
 
@@ -157,7 +156,7 @@ namespace com.dalrodor.reportutil {
             chapter.NumberDepth = 0;
             Section section = chapter.AddSection("", 0);
 
-            int channelCount = CustomDataTable.Rows.Count;
+            int recordCount = CustomDataTable.Rows.Count;
             int recordColumnCount = CustomDataTable.Columns.Count;
 
             PdfPTable dataTable = new PdfPTable( recordColumnCount );
@@ -172,7 +171,7 @@ namespace com.dalrodor.reportutil {
 
             ReportFormat.createTableHeaders(dataTable, headers);
             int cellColorIndicator = 1;
-            for (int i = 0; i < channelCount; i++) {
+            for (int i = 0; i < recordCount; i++) {
                 Color cellColor = null;
                 if (CustomDataTable.Rows[i][0].ToString() == "TAG")
                     cellColor = Color.GRAY;
@@ -181,7 +180,7 @@ namespace com.dalrodor.reportutil {
 
                 for (int j = 0; j < recordColumnCount; j++) {
                     String cellValue = CustomDataTable.Rows[i][j].ToString();
-                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
+                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
                 }
             } /* ENd of the for loop */
 
@@ -295,12 +294,12 @@ namespace com.dalrodor.reportutil {
 
                     // Column 0 is written as stored, and column 1 is replaced with the time-only
                     // form of the parsed timestamp because the date appears in the date row above.
-                    ReportFormat.createCell(dataTable, CustomDataTable.Rows[i][0].ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
-                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
+                    ReportFormat.createCell(dataTable, CustomDataTable.Rows[i][0].ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
+                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
 
                     for (int j= loadIndex; j < channelCount + loadIndex; j++) {
                         String cellVal = CustomDataTable.Rows[i][j].ToString();
-                        ReportFormat.createCell(dataTable, cellVal, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
+                        ReportFormat.createCell(dataTable, cellVal, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
                     }
                 } /* ENd of the for loop */
 
@@ -372,7 +371,7 @@ namespace com.dalrodor.reportutil {
             chapter.NumberDepth = 0;
             Section section = chapter.AddSection("", 0);
 
-            int channelCount = CustomDataTable.Rows.Count;
+            int recordCount = CustomDataTable.Rows.Count;
             int recordColumnCount = CustomDataTable.Columns.Count;
 
             PdfPTable dataTable = new PdfPTable( recordColumnCount );
@@ -390,7 +389,7 @@ namespace com.dalrodor.reportutil {
 
             ReportFormat.createTableHeaders(dataTable, headers);
             int cellColorIndicator = 1;
-            for (int i = 0; i < channelCount; i++) {
+            for (int i = 0; i < recordCount; i++) {
                 Color cellColor = null;
                 if (CustomDataTable.Rows[i][0].ToString() == "TAG")
                     cellColor = Color.GRAY;
@@ -399,7 +398,7 @@ namespace com.dalrodor.reportutil {
 
                 for (int j = 0; j < recordColumnCount; j++) {
                     String cellValue = CustomDataTable.Rows[i][j].ToString();
-                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
+                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
                 }
             } /* ENd of the for loop */
 
@@ -490,12 +489,12 @@ namespace com.dalrodor.reportutil {
                     else
                         cellColor = (cellColorIndicator++ % 5) == 0 ? ReportConstants.BLOCK_CELL_BACKGROUND : null;
 
-                    ReportFormat.createCell(dataTable, CustomDataTable.Rows[i][0].ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
-                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
+                    ReportFormat.createCell(dataTable, CustomDataTable.Rows[i][0].ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
+                    ReportFormat.createCell(dataTable, cellValue, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
 
                     for (int j = loadIndex; j < channelCount + loadIndex; j++) {
                         String cellVal = CustomDataTable.Rows[i][j].ToString();
-                        ReportFormat.createCell(dataTable, cellVal, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, 5, 8f);
+                        ReportFormat.createCell(dataTable, cellVal, false, ReportConstants.DATA_TABLE_TEXT_FONT, cellColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
                     }
                 } /* ENd of the for loop */
 

@@ -57,9 +57,9 @@ namespace com.dalrodor.reportutil {
                     // Tag graphs and plain graphs use separate file names so both can sit in one
                     // combined report without overwriting each other.
                     if (ReportName == "Tag Data Graph")
-                        graphImage.Save(ReportImagePath + "TagDataGraph.PNG", ImageFormat.Png);
+                        graphImage.Save(ReportImagePath + ReportConstants.strTagDataGraphName, ImageFormat.Png);
                     else
-                        graphImage.Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
+                        graphImage.Save(ReportImagePath + ReportConstants.strDataGraphName, ImageFormat.Png);
                 }
                 catch (Exception ex) {
                     MessageBox.Show(ex.ToString());
@@ -71,9 +71,9 @@ namespace com.dalrodor.reportutil {
                 // saved under ReportImagePath can be served from ReportImageWebPath plus
                 // "Images/".
                 if (ReportName == "Tag Data Graph")
-                    templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/TagDataGraph.PNG");
+                    templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/" + ReportConstants.strTagDataGraphName);
                 else
-                    templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/DataGraph.PNG");
+                    templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/" + ReportConstants.strDataGraphName);
 
                 htmlReport = templateDataGraph01;
             }
@@ -110,7 +110,7 @@ namespace com.dalrodor.reportutil {
 
                 try {
                     using (System.Drawing.Image graphImage = graphControl.GetImage())
-                        graphImage.Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
+                        graphImage.Save(ReportImagePath + ReportConstants.strDataGraphName, ImageFormat.Png);
                 }
                 catch (Exception ex) {
                     MessageBox.Show(ex.ToString());
@@ -118,7 +118,7 @@ namespace com.dalrodor.reportutil {
                 graphControl.Dispose();
                 #endregion Data Graph Generation
 
-                templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/DataGraph.PNG");
+                templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/" + ReportConstants.strDataGraphName);
 
                 htmlReport = templateDataGraph01;
             }
@@ -157,7 +157,7 @@ namespace com.dalrodor.reportutil {
                     // This writes to the same file name as the other formats, so several graphs in
                     // one output directory overwrite each other.
                     using (System.Drawing.Image graphImage = graphControl.GetImage())
-                        graphImage.Save(ReportImagePath + "DataGraph.PNG", ImageFormat.Png);
+                        graphImage.Save(ReportImagePath + ReportConstants.strDataGraphName, ImageFormat.Png);
                 }
                 catch (Exception ex) {
                     MessageBox.Show(ex.ToString());
@@ -165,7 +165,7 @@ namespace com.dalrodor.reportutil {
                 graphControl.Dispose();
                 #endregion Data Graph Generation
 
-                templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/DataGraph.PNG");
+                templateDataGraph01 = templateDataGraph01.Replace("{GRAPH_IMAGE_SOURCE}", ReportImageWebPath + "Images/" + ReportConstants.strDataGraphName);
 
                 htmlReport = templateDataGraph01;
             }

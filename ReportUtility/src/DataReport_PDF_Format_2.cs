@@ -37,8 +37,7 @@ namespace com.dalrodor.reportutil
                 chapter.NumberDepth = 0;
                 iTextSharp.text.Section intoduction = chapter.AddSection("", 0);
 
-                int cols = BatchDataTable.Rows.Count;
-                int rows = BatchDataTable.Columns.Count;
+                int channelCount = BatchDataTable.Columns.Count;
 
                 // Splitting only applies once there is at least one full page of channels;
                 // otherwise every channel column fits in one table.
@@ -47,20 +46,20 @@ namespace com.dalrodor.reportutil
                     // The last column page takes whatever channels are left, for example 45 - 2 *
                     // 20 = 5.
                     if ((j + 1) == totalPage) // last page
-                        rows = (BatchDataTable.Columns.Count - 1) - (j * ReportConstants.MAXIMUM_CHANNELS_FOR_PAGE);
+                        channelCount = (BatchDataTable.Columns.Count - 1) - (j * ReportConstants.MAXIMUM_CHANNELS_FOR_PAGE);
                     else
-                        rows = ReportConstants.MAXIMUM_CHANNELS_FOR_PAGE;
+                        channelCount = ReportConstants.MAXIMUM_CHANNELS_FOR_PAGE;
                 }
                 else
                 {
-                    // Drop the timestamp column so that rows holds only the channel count, as in
+                    // Drop the timestamp column so that channelCount holds only the channels, as in
                     // the branch above.
-                    rows = rows - 1;
+                    channelCount = channelCount - 1;
                 }
 
                 // One extra column is added in front of the channel columns for the time of each
                 // reading.
-                PdfPTable table = new PdfPTable(rows + 1);
+                PdfPTable table = new PdfPTable(channelCount + 1);
 
                 table.WidthPercentage = 98;
                 table.HorizontalAlignment = Element.ALIGN_CENTER;
@@ -70,14 +69,14 @@ namespace com.dalrodor.reportutil
                 table.HeaderRows = 1;
 
 
-                String[] locationLine = new String[rows + 1];
+                String[] locationLine = new String[channelCount + 1];
                 locationLine[0] = "\n Time \n";
                 int location = 1;
 
                 // count is the 1-based batch column where this page's channels start;
                 // ChannelDataTable and AlarmDataTable are indexed without the timestamp, hence r -
                 // 1 and k - 1.
-                for (int r = count; r < rows + count; r++)
+                for (int r = count; r < channelCount + count; r++)
                 {
                     locationLine[location++] = ChannelDataTable.Rows[ReportConstants.CHANNELDATATABLE_DEVICE_INDEX][r - 1].ToString() + " \n "
                         + ChannelDataTable.Rows[ReportConstants.CHANNELDATATABLE_CHANNELNAME_INDEX][r - 1].ToString() + " \n "
@@ -111,9 +110,9 @@ namespace com.dalrodor.reportutil
                             Phrase p = new Phrase(chunk);
                             PdfPCell heading = new PdfPCell(p);
                             heading.BackgroundColor = Color.LIGHT_GRAY;
-                            heading.Border = 0;
+                            heading.Border = PdfPCell.NO_BORDER;
                             heading.HorizontalAlignment = Element.ALIGN_CENTER;
-                            heading.Colspan = rows + 1;
+                            heading.Colspan = channelCount + 1;
                             table.AddCell(heading);
                             day = date.Date;
                             // The separator row uses about two data rows of space, so this page
@@ -126,9 +125,9 @@ namespace com.dalrodor.reportutil
                         // Every fifth reading (i = 4, 9, 14 …) is shaded so long tables are easier
                         // to follow by eye.
                         Color backgroundColor = ((i + 1) % 5 == 0) ? ReportConstants.BLOCK_CELL_BACKGROUND : null;
-                        ReportFormat.createCell(table, val, false, ReportConstants.DATA_TABLE_TIME_STAMP_FONT, backgroundColor, 0, 1, 5, 8);
+                        ReportFormat.createCell(table, val, false, ReportConstants.DATA_TABLE_TIME_STAMP_FONT, backgroundColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
                    
-                        for (int k = count; k < rows + count; k++)
+                        for (int k = count; k < channelCount + count; k++)
                         {
                             // Each cell must parse as a double under the current culture; an empty
                             // or non-numeric value throws here.
@@ -200,7 +199,7 @@ namespace com.dalrodor.reportutil
                             }
 
                             backgroundColor = ((i + 1) % 5 == 0) ? ReportConstants.BLOCK_CELL_BACKGROUND : null;
-                            ReportFormat.createCell(table, buffer, false, font, backgroundColor, 0, 1, 5, 8);
+                            ReportFormat.createCell(table, buffer, false, font, backgroundColor, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
                         }
 
                         // PAGE BREAK !

@@ -59,7 +59,7 @@ namespace com.dalrodor.reportutil
         {
             // The placeholder phrase is cleared and only carries the table, so its zero-size font
             // never shows.
-            Phrase phrase = new Phrase("", FontFactory.GetFont("Helvetica", 0, 0));
+            Phrase phrase = new Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             PdfPTable table = new PdfPTable(4);
             table.WidthPercentage = 100;
             table.HorizontalAlignment = Element.ALIGN_CENTER;
@@ -93,7 +93,7 @@ namespace com.dalrodor.reportutil
 
 
             headingPhrase = new PdfPCell(new Phrase(chunk));
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.BorderColorTop = iTextSharp.text.Color.BLACK;
             headingPhrase.BorderWidthTop = 1f;
             headingPhrase.Colspan = 4;
@@ -107,7 +107,7 @@ namespace com.dalrodor.reportutil
             headingPhrase.HorizontalAlignment = Element.ALIGN_RIGHT;
             headingPhrase.Colspan = 4;
             headingPhrase.PaddingTop = 5;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.BorderColorTop = iTextSharp.text.Color.BLACK;
             headingPhrase.BorderWidthTop = 1f;
             table.AddCell(headingPhrase);
@@ -138,7 +138,7 @@ namespace com.dalrodor.reportutil
             String stopDate = null;
             stopDate = endRowDate.ToString(ReportConstants.DATE_TIME_FORMAT, CultureInfo.InvariantCulture);
 
-            Phrase phrase = new Phrase("", FontFactory.GetFont("Helvetica", 0, 0));
+            Phrase phrase = new Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             PdfPTable table = new PdfPTable(4);
             table.WidthPercentage = 100;
             table.HorizontalAlignment = Element.ALIGN_CENTER;
@@ -166,7 +166,7 @@ namespace com.dalrodor.reportutil
 
 
             headingPhrase = new PdfPCell(new Phrase(chunk));
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.BorderColorTop = iTextSharp.text.Color.BLACK;
             headingPhrase.BorderWidthTop = 1f;
             headingPhrase.Colspan = 4;
@@ -183,56 +183,56 @@ namespace com.dalrodor.reportutil
             chunk = new Chunk(BatchInfo.Field1.Key + " : " + BatchInfo.Field1.Value, ReportConstants.PAGE_HEADER_TEXT_FONT);
             headingPhrase = new PdfPCell(new Phrase(chunk));
             headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             table.AddCell(headingPhrase);
 
             chunk = new Chunk("Start Time : " + startDate, ReportConstants.PAGE_HEADER_TEXT_FONT);
             headingPhrase = new PdfPCell(new Phrase(chunk));
             headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             table.AddCell(headingPhrase);
 
             chunk = new Chunk(BatchInfo.Field3.Key + " : " + BatchInfo.Field3.Value, ReportConstants.PAGE_HEADER_TEXT_FONT);
             headingPhrase = new PdfPCell(new Phrase(chunk));
             headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             table.AddCell(headingPhrase);
 
             chunk = new Chunk(BatchInfo.Field5.Key + " : " + BatchInfo.Field5.Value, ReportConstants.PAGE_HEADER_TEXT_FONT);
             headingPhrase = new PdfPCell(new Phrase(chunk));
             headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             table.AddCell(headingPhrase);
 
             chunk = new Chunk(BatchInfo.Field2.Key + " : " + BatchInfo.Field2.Value, ReportConstants.PAGE_HEADER_TEXT_FONT);
             headingPhrase = new PdfPCell(new Phrase(chunk));
             headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             table.AddCell(headingPhrase);
 
             chunk = new Chunk("Stop Time : " + stopDate, ReportConstants.PAGE_HEADER_TEXT_FONT);
             headingPhrase = new PdfPCell(new Phrase(chunk));
             headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             table.AddCell(headingPhrase);
 
             chunk = new Chunk(BatchInfo.Field4.Key + " : " + BatchInfo.Field4.Value, ReportConstants.PAGE_HEADER_TEXT_FONT);
             headingPhrase = new PdfPCell(new Phrase(chunk));
             headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             table.AddCell(headingPhrase);
 
             chunk = new Chunk(BatchInfo.Field6.Key + " : " + BatchInfo.Field6.Value, ReportConstants.PAGE_HEADER_TEXT_FONT);
             headingPhrase = new PdfPCell(new Phrase(chunk));
             headingPhrase.HorizontalAlignment = Element.ALIGN_MIDDLE;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             table.AddCell(headingPhrase);
 
@@ -241,7 +241,7 @@ namespace com.dalrodor.reportutil
             headingPhrase = new PdfPCell(new Phrase(new Chunk(" ")));
             headingPhrase.HorizontalAlignment = Element.ALIGN_RIGHT;
             headingPhrase.Colspan = 4;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             headingPhrase.BorderColorTop = iTextSharp.text.Color.BLACK;
             headingPhrase.BorderWidthTop = 1f;
@@ -261,7 +261,7 @@ namespace com.dalrodor.reportutil
 
         private void CustomPageHeader()
         {
-            Phrase phrase = new Phrase("", FontFactory.GetFont("Helvetica", 0, 0));
+            Phrase phrase = new Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             PdfPTable table = new PdfPTable(4);
             table.WidthPercentage = 100;
             table.HorizontalAlignment = Element.ALIGN_CENTER;
@@ -289,7 +289,7 @@ namespace com.dalrodor.reportutil
 
 
             headingPhrase = new PdfPCell(new Phrase(chunk));
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.BorderColorTop = iTextSharp.text.Color.BLACK;
             headingPhrase.BorderWidthTop = 1f;
             headingPhrase.Colspan = 4;
@@ -314,7 +314,7 @@ namespace com.dalrodor.reportutil
 
                 headingPhrase = new PdfPCell(new Phrase(chunk));
                 headingPhrase.HorizontalAlignment = Element.ALIGN_CENTER;
-                headingPhrase.Border = 0;
+                headingPhrase.Border = Rectangle.NO_BORDER;
                 headingPhrase.PaddingTop = 5;
                 table.AddCell(headingPhrase);
             }
@@ -325,7 +325,7 @@ namespace com.dalrodor.reportutil
                 chunk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
                 headingPhrase = new PdfPCell(new Phrase(chunk));
                 headingPhrase.HorizontalAlignment = Element.ALIGN_CENTER;
-                headingPhrase.Border = 0;
+                headingPhrase.Border = Rectangle.NO_BORDER;
                 headingPhrase.PaddingTop = 5;
                 table.AddCell(headingPhrase);
             }
@@ -333,7 +333,7 @@ namespace com.dalrodor.reportutil
             headingPhrase = new PdfPCell(new Phrase(new Chunk(" ")));
             headingPhrase.HorizontalAlignment = Element.ALIGN_RIGHT;
             headingPhrase.Colspan = 4;
-            headingPhrase.Border = 0;
+            headingPhrase.Border = Rectangle.NO_BORDER;
             headingPhrase.PaddingTop = 5;
             headingPhrase.BorderColorTop = iTextSharp.text.Color.BLACK;
             headingPhrase.BorderWidthTop = 1f;
@@ -363,26 +363,24 @@ namespace com.dalrodor.reportutil
                 img.Alignment = Element.ALIGN_MIDDLE;
 
 
-                // These are the scale factors that fit the image within 528 x 75 points. Despite
-                // their names, height_percentage comes from the width and width_percentage from
-                // the height.
-                float height_percentage = 528 / imagewidth;
-                float width_percentage = 75 / imageheight;
+                // These are the scale factors that fit the image within 528 x 75 points.
+                float widthRatio = 528 / imagewidth;
+                float heightRatio = 75 / imageheight;
 
-                float final_percentage;
+                float ratio;
 
                 // The smaller factor is used so both limits hold. For example, a 1056 x 100 image
                 // gives 0.5 and 0.75, and scaling by 0.5 yields 528 x 50.
-                if (width_percentage >= height_percentage)
-                    final_percentage = height_percentage;
+                if (heightRatio >= widthRatio)
+                    ratio = widthRatio;
                 else
-                    final_percentage = width_percentage;
+                    ratio = heightRatio;
 
-                float resize_width = imagewidth * final_percentage;
-                float resize_height = imageheight * final_percentage;
+                float resize_width = imagewidth * ratio;
+                float resize_height = imageheight * ratio;
 
                 // ScalePercent expects a percentage, so the factor is multiplied by 100.
-                img.ScalePercent(final_percentage * 100);
+                img.ScalePercent(ratio * 100);
 
                 PdfPTable tableimage = new PdfPTable(1);
                 tableimage.WidthPercentage = 100;
@@ -390,7 +388,7 @@ namespace com.dalrodor.reportutil
                 PdfPCell cell = new PdfPCell(img, false);
                 cell.HorizontalAlignment = Element.ALIGN_CENTER;
                 cell.VerticalAlignment = Element.ALIGN_TOP;
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
 
                 tableimage.AddCell(cell);
                 phrase.Add(tableimage);

@@ -55,12 +55,12 @@ namespace com.dalrodor.reportutil
         {
             // The phrase starts empty and is cleared before the table is added, so the header
             // carries only the table.
-            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, 0));
+            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             iTextSharp.text.Table tblHeader = new iTextSharp.text.Table(4, 2);
             tblHeader.TableFitsPage = true;
             tblHeader.AutoFillEmptyCells = true;
             tblHeader.Width = 98;
-            tblHeader.Border = 0;
+            tblHeader.Border = Rectangle.NO_BORDER;
             iTextSharp.text.Cell cell = new iTextSharp.text.Cell();
             iTextSharp.text.Chunk chnk = null;
 
@@ -87,7 +87,7 @@ namespace com.dalrodor.reportutil
             cell.Leading = 18f;
             // Border is 0, so the top border colour and width set next are not drawn unless a
             // later border setting turns that side on.
-            cell.Border = 0;
+            cell.Border = Rectangle.NO_BORDER;
             cell.BorderColorTop = Color.BLACK;
             cell.BorderWidthTop = 0.5f;
             cell.Colspan = 4;
@@ -98,7 +98,7 @@ namespace com.dalrodor.reportutil
             cell.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell.Leading = 15f;
             cell.Colspan = 4;
-            cell.Border = 0;
+            cell.Border = Rectangle.NO_BORDER;
             cell.BorderColorBottom = Color.BLACK;
             cell.BorderWidthBottom = 0.5f;
             tblHeader.AddCell(cell);
@@ -128,7 +128,7 @@ namespace com.dalrodor.reportutil
 
 
 
-            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, 0));
+            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             PdfPTable pTable = new PdfPTable(4);
             pTable.WidthPercentage = 100f;
             pTable.HorizontalAlignment = Element.ALIGN_CENTER;
@@ -156,7 +156,7 @@ namespace com.dalrodor.reportutil
 
             cell = new PdfPCell(new Phrase(chnk));
             cell.HorizontalAlignment = Element.ALIGN_CENTER;
-            cell.Border = 0;
+            cell.Border = Rectangle.NO_BORDER;
             cell.Colspan = 4;
             cell.VerticalAlignment = Element.ALIGN_TOP;
             cell.BorderColorTop = Color.BLACK;
@@ -190,7 +190,7 @@ namespace com.dalrodor.reportutil
 
                 cell = new PdfPCell(new Phrase(chnk));
                 cell.HorizontalAlignment = Element.ALIGN_CENTER;
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 cell.PaddingTop = 5f;
                 pTable.AddCell(cell);
                 counter++;
@@ -203,7 +203,7 @@ namespace com.dalrodor.reportutil
                 chnk = new Chunk(" ", ReportConstants.PAGE_HEADER_TEXT_FONT);
                 cell = new PdfPCell(new Phrase(chnk));
                 cell.HorizontalAlignment = Element.ALIGN_CENTER;
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 cell.PaddingTop = 5f;
                 pTable.AddCell(cell);
             }
@@ -211,7 +211,7 @@ namespace com.dalrodor.reportutil
             cell = new PdfPCell(new Phrase(new Chunk(" ")));
             cell.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell.Colspan = 4;
-            cell.Border = 0;                        
+            cell.Border = Rectangle.NO_BORDER;                        
             cell.BorderColorTop = Color.BLACK;
             cell.BorderWidthTop = 1f;
             cell.PaddingTop = 5f;
@@ -229,7 +229,7 @@ namespace com.dalrodor.reportutil
         /// </summary>
         private void FixedPageHeader()
         {
-            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, 0));
+            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             PdfPTable pTable = new PdfPTable(4);
             pTable.WidthPercentage = 100f;
             pTable.HorizontalAlignment = Element.ALIGN_CENTER;
@@ -255,7 +255,7 @@ namespace com.dalrodor.reportutil
 
             cell = new PdfPCell(new Phrase(chnk));
             cell.HorizontalAlignment = Element.ALIGN_CENTER;
-            cell.Border = 0;
+            cell.Border = Rectangle.NO_BORDER;
             cell.BorderColorTop = Color.BLACK;
             cell.BorderWidthTop = 1f;
             cell.Colspan = 4;
@@ -265,7 +265,7 @@ namespace com.dalrodor.reportutil
             cell = new PdfPCell(new Phrase(new Chunk(" ")));
             cell.HorizontalAlignment = Element.ALIGN_RIGHT;
             cell.Colspan = 4;
-            cell.Border = 0;            
+            cell.Border = Rectangle.NO_BORDER;            
             cell.BorderColorTop = Color.BLACK;
             cell.BorderWidthTop = 1f;            
             pTable.AddCell(cell);
@@ -314,7 +314,7 @@ namespace com.dalrodor.reportutil
                 PdfPCell cell = new PdfPCell(image, false);
                 cell.HorizontalAlignment = Element.ALIGN_CENTER;
                 cell.VerticalAlignment = Element.ALIGN_TOP;
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 tableHeader.AddCell(cell);
                 phr.Add(tableHeader);
             }
@@ -340,8 +340,7 @@ namespace com.dalrodor.reportutil
             
             iTextSharp.text.HeaderFooter header = new iTextSharp.text.HeaderFooter(phr, false);
             header.Border = Rectangle.BOTTOM_BORDER;                               
-            // 1 is the centre alignment value.
-            header.Alignment = 1;        
+            header.Alignment = Element.ALIGN_CENTER;        
             document.Header = header;
         }
 

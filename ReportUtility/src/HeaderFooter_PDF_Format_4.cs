@@ -54,12 +54,12 @@ namespace com.dalrodor.reportutil
         /// </summary>
         private void BlankPageHeader()
         {
-            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, 0));
+            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             iTextSharp.text.Table tblHeader = new iTextSharp.text.Table(4, 2);
             tblHeader.TableFitsPage = true;
             tblHeader.AutoFillEmptyCells = true;
             tblHeader.Width = 98;
-            tblHeader.Border = 0;
+            tblHeader.Border = Rectangle.NO_BORDER;
             iTextSharp.text.Cell cell = new iTextSharp.text.Cell();
             iTextSharp.text.Chunk chnk = null;
 
@@ -118,7 +118,7 @@ namespace com.dalrodor.reportutil
 
 
 
-            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, 0));
+            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             PdfPTable pTable = new PdfPTable(4);
             // Width is 98% here, against 100% in the other layout, which leaves a small margin on
             // each side.
@@ -221,7 +221,7 @@ namespace com.dalrodor.reportutil
         /// </summary>
         private void FixedPageHeader()
         {
-            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, 0));
+            iTextSharp.text.Phrase phr = new iTextSharp.text.Phrase("", FontFactory.GetFont(FontFactory.HELVETICA, 0, Font.NORMAL));
             PdfPTable pTable = new PdfPTable(4);
             pTable.WidthPercentage = 98f;
             pTable.HorizontalAlignment = Element.ALIGN_CENTER;
@@ -320,9 +320,9 @@ namespace com.dalrodor.reportutil
                 tableHeader.TableFitsPage = true;
                 tableHeader.AutoFillEmptyCells = true;
                 tableHeader.Width = 98;
-                tableHeader.Border = 0;
+                tableHeader.Border = Rectangle.NO_BORDER;
                 iTextSharp.text.Cell cell = new iTextSharp.text.Cell(new iTextSharp.text.Chunk("Area Name : " + BatchInfo.BatchName, ReportConstants.PAGE_HEADER_TEXT_FONT));                
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 tableHeader.AddCell(cell);
 
                 // Offsets 0,0 put the image inline at the chunk's position.
@@ -340,11 +340,11 @@ namespace com.dalrodor.reportutil
                 tableHeader.AddCell(cell);
 
                 cell = new iTextSharp.text.Cell(new Chunk("Start Date : " + startDateString, ReportConstants.PAGE_HEADER_TEXT_FONT));
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 tableHeader.AddCell(cell);
 
                 cell = new iTextSharp.text.Cell(new Chunk("End Date : " + endDateString, ReportConstants.PAGE_HEADER_TEXT_FONT));
-                cell.Border = 0;
+                cell.Border = Rectangle.NO_BORDER;
                 tableHeader.AddCell(cell);
                 phr.Add(tableHeader);
             }
@@ -375,7 +375,7 @@ namespace com.dalrodor.reportutil
             phr.Add(hdrchunk);            
             iTextSharp.text.HeaderFooter header = new iTextSharp.text.HeaderFooter(phr, false);
             header.Border = Rectangle.BOTTOM_BORDER;            
-            header.Alignment = 1;            
+            header.Alignment = Element.ALIGN_CENTER;            
             document.Header = header;
         }
 

@@ -165,13 +165,13 @@ namespace com.dalrodor.reportutil
                 foreach (DeviceInfo device_info in DeviceInfo)
                 {
                     // Sr.No
-                    ReportFormat.createCell(DataLoggerTable, srNo++ + "", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 1, 1, Element.ALIGN_MIDDLE, 10f, 3f);
+                    ReportFormat.createCell(DataLoggerTable, srNo++ + "", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_CENTER, 1, Element.ALIGN_MIDDLE, 10f, 3f);
 
                     // Serial Number
-                    ReportFormat.createCell(DataLoggerTable, device_info.SerialNumber, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 1, 1, Element.ALIGN_MIDDLE, 10f, 3f);
+                    ReportFormat.createCell(DataLoggerTable, device_info.SerialNumber, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_CENTER, 1, Element.ALIGN_MIDDLE, 10f, 3f);
 
                     // Device Name
-                    ReportFormat.createCell(DataLoggerTable, device_info.DeviceName, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 1, 1, Element.ALIGN_MIDDLE, 10f, 3f);
+                    ReportFormat.createCell(DataLoggerTable, device_info.DeviceName, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_CENTER, 1, Element.ALIGN_MIDDLE, 10f, 3f);
                 }
                 section.Add(DataLoggerTable);
             }

@@ -144,15 +144,15 @@ namespace com.dalrodor.reportutil
                     // next device's lines.
                     List list = new List(false, 10);
                     // Adding blank row to provide spacing
-                    Paragraph p4 = new Paragraph(" ");
-                    section.Add(p4);
+                    Paragraph blankLine = new Paragraph(" ");
+                    section.Add(blankLine);
 
-                    Paragraph p11 = new Paragraph();
-                    p11.Add(new Chunk("NAME : ", ReportConstants.TITLE_PAGE_SUB_TOPIC_FONT));
-                    p11.Add(new Chunk(device_info.DeviceName, ReportConstants.TITLE_PAGE_TEXT_FONT));
+                    Paragraph p1 = new Paragraph();
+                    p1.Add(new Chunk("NAME : ", ReportConstants.TITLE_PAGE_SUB_TOPIC_FONT));
+                    p1.Add(new Chunk(device_info.DeviceName, ReportConstants.TITLE_PAGE_TEXT_FONT));
                     // Name, make, range, model, accuracy and serial number are always shown, even
                     // when empty.
-                    list.Add(new ListItem(p11));
+                    list.Add(new ListItem(p1));
 
                     Paragraph p2 = new Paragraph();
                     p2.Add(new Chunk("MAKE : ", ReportConstants.TITLE_PAGE_SUB_TOPIC_FONT));
@@ -164,10 +164,10 @@ namespace com.dalrodor.reportutil
                     p3.Add(new Chunk(device_info.GetSensorType, ReportConstants.TITLE_PAGE_TEXT_FONT));
                     list.Add(new ListItem(p3));
 
-                    Paragraph p4x = new Paragraph();
-                    p4x.Add(new Chunk("MODEL : ", ReportConstants.TITLE_PAGE_SUB_TOPIC_FONT));
-                    p4x.Add(new Chunk(device_info.ProductCode, ReportConstants.TITLE_PAGE_TEXT_FONT));
-                    list.Add(new ListItem(p4x));
+                    Paragraph p4 = new Paragraph();
+                    p4.Add(new Chunk("MODEL : ", ReportConstants.TITLE_PAGE_SUB_TOPIC_FONT));
+                    p4.Add(new Chunk(device_info.ProductCode, ReportConstants.TITLE_PAGE_TEXT_FONT));
+                    list.Add(new ListItem(p4));
 
                     Paragraph p5 = new Paragraph();
                     p5.Add(new Chunk("ACCURACY : ", ReportConstants.TITLE_PAGE_SUB_TOPIC_FONT));
