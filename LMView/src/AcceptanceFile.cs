@@ -21,8 +21,7 @@ namespace LMView
 		 public ArrayList getPCBIDCode() 
 		 {
 			// Returns every CODE value found under PCB-ID nodes, as ReadXMLFile collects them.
-			ArrayList arrPCBIDCode =readXmlFile.ReadNodeValues("PCB-ID", "CODE");
-            return arrPCBIDCode;
+			return readXmlFile.ReadNodeValues("PCB-ID", "CODE");
 		 }
 		 /*BATTERY_VOLTAGE_BEFORE_SWITCH_PRESSED*/
         public bool isValid_BVBeforeSwitchPressed(double batteryWalt)

@@ -207,7 +207,6 @@ namespace LMView{
         public Analysis_Data[] AnalysisData_()
         {
             arrAnalysis_Data = new Analysis_Data[0];
-            ArrayList arylstAnalysis_Data = new ArrayList();
 
             DateTime dtAlarmStartTime = littleMasterTableModel.filterMinDateTime; //Alarm Start Time
             DateTime dtAlarmEndTime = littleMasterTableModel.filterMaxDateTime; //Alarm End Time
@@ -229,7 +228,6 @@ namespace LMView{
             if ((tempDateTime.Ticks >= littleMasterTableModel.filterMinDateTime.Ticks) 
                 && (tempDateTime.Ticks <= littleMasterTableModel.filterMaxDateTime.Ticks))
             {
-                ArrayList outLayOvenData = new ArrayList();
 								/* Check Alrams */
                 if (littleMasterFileData.getUnit() == 'C')
                 {

@@ -32,8 +32,7 @@ namespace LMView
 
         public static BatchConfiguration getInstance()
         {
-            BatchConfiguration b = new BatchConfiguration();
-            return b;
+            return new BatchConfiguration();
         }
 
         public BatchConfiguration()

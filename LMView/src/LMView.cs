@@ -442,7 +442,7 @@ namespace LMView
         {
             mnuAlarmBands.Checked = !mnuAlarmBands.Checked;
             if (mnuAlarmBands.Checked)
-                redrawGraph(() => lineChart.setAlarmOn7_4(0));
+                redrawGraph(() => lineChart.setAlarmOn(0));
             else
                 redrawGraph(lineChart.setAlarmOff);
         }

@@ -69,7 +69,7 @@ namespace LMView
                 return;
             }
             // Column 0 is passed, so the first alarm column and the first reading series are used.
-            if (bAlarmOn) setAlarmOn7_4(0);
+            if (bAlarmOn) setAlarmOn(0);
 
             // The curves carry no X values, so points sit at ordinal positions 1..n. A Text axis
             // shows X_string[k-1] at position k.
@@ -128,37 +128,36 @@ namespace LMView
             {
                 X_string = new string[combineDataDataTable.Rows.Count];
                 double[] allTemps = new double[combineDataDataTable.Rows.Count];
-                double[] r1Temps = new double[combineDataDataTable.Rows.Count];
-                double[] r2Temps = new double[combineDataDataTable.Rows.Count];
+                double[] alarmSetTemps = new double[combineDataDataTable.Rows.Count];
+                double[] alarmResetTemps = new double[combineDataDataTable.Rows.Count];
 
                 for (int i = 0; i < combineDataDataTable.Rows.Count; i++)
                 {
                     // This becomes the X axis text label for the point at position i+1.
                     X_string[i] = combineDataDataTable.Rows[i][0].ToString();
                     DateTime date = DateTime.ParseExact(combineDataDataTable.Rows[i][1].ToString(), dateTimeFormat, CultureInfo.InvariantCulture);
-                    double year = XDate.DateTimeToXLDate(date);
                     // The temperature is parsed with the current culture, unlike the timestamp.
                     double temp = double.Parse(combineDataDataTable.Rows[i][2].ToString());
-                    string color = combineDataDataTable.Rows[i][3].ToString();
+                    string marker = combineDataDataTable.Rows[i][3].ToString();
 
                     allTemps[i] = temp;
                     // An empty marker puts the point in neither marker series. R1, R2 and R3 put
                     // it in the reset series, and any other value puts it in the set series. NaN
                     // leaves a gap, so each marker series only shows its own points.
-                    if (string.IsNullOrEmpty(color))
+                    if (string.IsNullOrEmpty(marker))
                     {
-                        r1Temps[i] = double.NaN;
-                        r2Temps[i] = double.NaN;
+                        alarmSetTemps[i] = double.NaN;
+                        alarmResetTemps[i] = double.NaN;
                     }
-                    else if (color == "R1" || color == "R2" || color == "R3")
+                    else if (marker == "R1" || marker == "R2" || marker == "R3")
                     {
-                        r1Temps[i] = double.NaN;
-                        r2Temps[i] = temp;
+                        alarmSetTemps[i] = double.NaN;
+                        alarmResetTemps[i] = temp;
                     }
                     else
                     {
-                        r1Temps[i] = temp;
-                        r2Temps[i] = double.NaN;
+                        alarmSetTemps[i] = temp;
+                        alarmResetTemps[i] = double.NaN;
                     }
                 }
                 // A single reading gets a circle symbol and no line, because a line needs two
@@ -177,12 +176,12 @@ namespace LMView
                 // lstSeriesInfo is kept index-aligned with lineItems. setSeriesOnY2Axis pairs them
                 // by position.
                 lstSeriesInfo.Add(new SeriesInfo().Name(combineDataDataTable.Columns[2].Caption).Color(Color.Blue));
-                LineItem series2 = graphPane.AddCurve("Alarm Set", null, r1Temps, Color.Red, SymbolType.Diamond);
+                LineItem series2 = graphPane.AddCurve("Alarm Set", null, alarmSetTemps, Color.Red, SymbolType.Diamond);
                 series2.Line.Width = 1f;
                 series2.Line.IsVisible = true;
                 lineItems.Add(series2);
                 lstSeriesInfo.Add(new SeriesInfo().Name("Alarm Set").Color(Color.Red));
-                LineItem series3 = graphPane.AddCurve("Alarm Reset", null, r2Temps, Color.Green, SymbolType.Diamond);
+                LineItem series3 = graphPane.AddCurve("Alarm Reset", null, alarmResetTemps, Color.Green, SymbolType.Diamond);
                 series3.Line.Width = 1f;
                 series3.Line.IsVisible = true;
                 lineItems.Add(series3);
@@ -661,7 +660,7 @@ namespace LMView
         /// the data table, past its label and timestamp columns. Passing 0 reads alarm column 0 and
         /// data column 2, the temperature. Alarm rows 0, 1 and 2 are read as u, m and l.
         /// </summary>
-        public void setAlarmOn7_4(int iColNo)
+        public void setAlarmOn(int iColNo)
         {
             iColNo = iColNo + 1;
 
@@ -681,7 +680,6 @@ namespace LMView
             // is treated as a Y-axis curve.
             CurveItem curveItem = graphPane.CurveList.FirstOrDefault(ci => ci.Label.Text.Contains(combineDataDataTable.Columns[iColNo + 1].Caption));
             bool curveIsY2Axis = curveItem?.IsY2Axis ?? false;
-            string curveLabelText = !string.IsNullOrWhiteSpace(curveItem?.Label?.Text) ? curveItem?.Label.Text : combineDataDataTable.Columns[iColNo + 1].Caption;
 
             // This band spans from m down to l. The next band spans from u down to m. Both span
             // the chart's width on the curve's axis scale, behind the curves and clipped to the
@@ -1080,11 +1078,10 @@ namespace LMView
                     }
                     else
                     {
-                        string xAScaleFormat = Convert.ToString(config.AppSettings.Settings["XAxisScaleFormat"].Value);
+                        string xAScaleFormat = config.AppSettings.Settings["XAxisScaleFormat"].Value;
                         // Spaces in the saved format become line breaks, giving multi-line X
                         // labels.
-                        string xAScaleFormat1 = xAScaleFormat.Replace(" ", "\n");
-                        graphPane.XAxis.Scale.Format = xAScaleFormat1;
+                        graphPane.XAxis.Scale.Format = xAScaleFormat.Replace(" ", "\n");
                     }
                 }
                 catch (Exception ex)
@@ -1151,8 +1148,8 @@ namespace LMView
                         }
                         else
                         {
-                            double yAxisMinorStep = Convert.ToDouble(config.AppSettings.Settings["YAxisMajorStep"].Value);
-                            graphPane.YAxis.Scale.MajorStep = yAxisMinorStep;
+                            double yAxisMajorStep = Convert.ToDouble(config.AppSettings.Settings["YAxisMajorStep"].Value);
+                            graphPane.YAxis.Scale.MajorStep = yAxisMajorStep;
                         }
                     }
                     catch (Exception ex)
@@ -1214,8 +1211,8 @@ namespace LMView
                         }
                         else
                         {
-                            double y2AxisMinorStep = Convert.ToDouble(config.AppSettings.Settings["Y2AxisMajorStep"].Value);
-                            graphPane.Y2Axis.Scale.MajorStep = y2AxisMinorStep;
+                            double y2AxisMajorStep = Convert.ToDouble(config.AppSettings.Settings["Y2AxisMajorStep"].Value);
+                            graphPane.Y2Axis.Scale.MajorStep = y2AxisMajorStep;
                         }
                     }
                     catch (Exception e)
@@ -1231,8 +1228,8 @@ namespace LMView
                     }
                     else
                     {
-                        double xAxisMinorStep = Convert.ToDouble(config.AppSettings.Settings["XAxisMajorStep"].Value);
-                        graphPane.XAxis.Scale.MajorStep = xAxisMinorStep;
+                        double xAxisMajorStep = Convert.ToDouble(config.AppSettings.Settings["XAxisMajorStep"].Value);
+                        graphPane.XAxis.Scale.MajorStep = xAxisMajorStep;
                         // Steps above 5 get five minor divisions. For example, a step of 20 gives
                         // a minor step of 4.
                         if (graphPane.XAxis.Scale.MajorStep > 5)
@@ -1283,9 +1280,9 @@ namespace LMView
                 }
                 // AddYAxis returns the index of the new axis in YAxisList, which the moved curves
                 // use as YAxisIndex.
-                int yaxisCount = -1;
+                int yAxisIndex = -1;
                 if (multipleYAxisOn == "true")
-                    yaxisCount = graphPane.AddYAxis("Y2Axis");
+                    yAxisIndex = graphPane.AddYAxis("Y2Axis");
                 else return;
                 for (int i = 0; i < lineItems.Count; i++)
                 {
@@ -1303,7 +1300,7 @@ namespace LMView
                             {
                                 if (graphPane.YAxisList.Count > 0)
                                 {
-                                    lineItems[i].YAxisIndex = yaxisCount;
+                                    lineItems[i].YAxisIndex = yAxisIndex;
                                 }
                                 lstSeriesInfo[i].IsOnY2Axis(true);
                             }

@@ -217,7 +217,7 @@ namespace LMView
                             return Constants.GetFormatedValue(value); 
 
                     case TEMPERATURE_DEGK_FIELD:                      // Temperature1
-                            value = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD ) + 273.15;
+                            value = (double)getValueAt(iDeviceNo, row, TEMPERATURE_DEGC_FIELD ) + K;
                             return Constants.GetFormatedValue(value); 
 
 
@@ -378,7 +378,7 @@ namespace LMView
 
         private DateTime getDateTime(long lDateTime)
         {
-            long tdt = lDateTime * 10000 + 621356166000000000;
+            long tdt = lDateTime * TimeSpan.TicksPerMillisecond + 621356166000000000;
             return new DateTime(tdt);
         }
 
@@ -386,10 +386,7 @@ namespace LMView
         {
             this.Clear();
             DataRow dataRow;
-            // The value from the first assignment is replaced at once by the number of selected
-            // fields.
-            int columnCount = this.Columns.Count - 1;
-            columnCount = columnList.Count;
+            int columnCount = columnList.Count;
             // getDataLength is called again on every loop test.
             for (int rowIndex = 0; rowIndex < getDataLength(); rowIndex++)
             {
@@ -410,14 +407,14 @@ namespace LMView
                     continue;
                 dataRow["Datetime"] = dt.ToString(DateTimeFormat) ;
                 dataRow["Day And Time(HH:mm:ss)"] = "Day " + daynumber.ToString() + " - " + dt.ToString("HH:mm:ss");
-                for (int deviceCount = 0; deviceCount < lstLMDevice.Count; deviceCount++)
+                for (int deviceIndex = 0; deviceIndex < lstLMDevice.Count; deviceIndex++)
                 {
-                    LMDevice lmDevice = lstLMDevice[deviceCount];
+                    LMDevice lmDevice = lstLMDevice[deviceIndex];
                     for (int i = 1; i < columnCount; i++)
                     {
                         // Each device gets its own columns, named serial + newline + field name;
                         // the CSV header turns that newline into a space.
-                        dataRow[lmDevice.SerialNumber + "\n" + getColumnName(columnList[i])] = getValueAt(deviceCount,rowIndex, columnList[i]);
+                        dataRow[lmDevice.SerialNumber + "\n" + getColumnName(columnList[i])] = getValueAt(deviceIndex,rowIndex, columnList[i]);
                     }
                 }
                 this.Rows.Add(dataRow);

@@ -111,7 +111,7 @@ namespace LMView
                 // the connection worked.
                 try
                 {
-                    objModbus.GetMEIInfo( Convert.ToString(60) );
+                    objModbus.GetMEIInfo( "60" );
 
                     // Only the first five characters are kept. Substring throws if the device
                     // reports fewer than five, and that lands in the generic catch below.
@@ -161,12 +161,12 @@ namespace LMView
 
                     // The device reports voltages in hundredths of a volt, e.g. a raw 360 becomes
                     // 3.60 V.
-                    maxBatteryVoltage = ( (double)objModbus.structDeciceId_1.BatteryVoltageHigh )/ 100d;
-                    midBatteryVoltage = ( (double)objModbus.structDeciceId_1.BatteryVoltageMedium ) / 100d;
-                    minBatteryVoltage = ( (double)objModbus.structDeciceId_1.BatteryVoltageLow ) / 100d;
+                    maxBatteryVoltage = objModbus.structDeciceId_1.BatteryVoltageHigh / 100d;
+                    midBatteryVoltage = objModbus.structDeciceId_1.BatteryVoltageMedium / 100d;
+                    minBatteryVoltage = objModbus.structDeciceId_1.BatteryVoltageLow / 100d;
 
-                    Constants.TEMPERATURE_HIGH_RANGE = (( (double)objModbus.structDeciceId_1.TemperatureHigh)/100d);
-                    Constants.TEMPERATURE_LOW_RANGE = (( (double)objModbus.structDeciceId_1.TemperatureLow ) / 100d);
+                    Constants.TEMPERATURE_HIGH_RANGE = objModbus.structDeciceId_1.TemperatureHigh / 100d;
+                    Constants.TEMPERATURE_LOW_RANGE = objModbus.structDeciceId_1.TemperatureLow / 100d;
 
                     // Fahrenheit bounds come from the Celsius ones as C*1.8+32, e.g. 50 C gives
                     // 122 F and -40 C gives -40 F.
@@ -340,8 +340,7 @@ namespace LMView
         /// </summary>
         private int readByte(Stream s)
         {
-            int value = ((int)s.ReadByte());
-            return value;
+            return s.ReadByte();
         }
 
         /// <summary>
@@ -480,7 +479,7 @@ namespace LMView
         public double[] getScaleAndOffset()  
         {      
             Logger.Log(">>> Get scale and offset");
-            UInt16 scaleAndOffsetRegAddress = 40;      
+            UInt16 scaleAndOffsetRegAddress = Constants.SCALE_AND_OFFSET_REGISTER_ADDRESS;      
             UInt16 scaleAndOffsetRegCount = 4;      
             int scaleAndOffsetSize = scaleAndOffsetRegCount * 2;          
             double[] data = new double[4];      
@@ -633,15 +632,15 @@ namespace LMView
             // Each delay in minutes is split into an hour byte and a minute byte, e.g. 90 gives 1
             // and 30. TimeSpan.Hours excludes whole days, so delays of 1440 minutes or more lose
             // their days.
-            long alarmDelay1 = (long)objBatchConfig.getAlarmDelay1();
+            long alarmDelay1 = objBatchConfig.getAlarmDelay1();
             bw.Write((byte)(TimeSpan.FromMinutes(alarmDelay1).Hours));
             bw.Write((byte)(TimeSpan.FromMinutes(alarmDelay1).Minutes));
 
-            long alarmDelay2 = (long)objBatchConfig.getAlarmDelay2();
+            long alarmDelay2 = objBatchConfig.getAlarmDelay2();
             bw.Write((byte)(TimeSpan.FromMinutes(alarmDelay2).Hours));
             bw.Write((byte)(TimeSpan.FromMinutes(alarmDelay2).Minutes));
 
-            long alarmDelay3 = (long)objBatchConfig.getAlarmDelay3();
+            long alarmDelay3 = objBatchConfig.getAlarmDelay3();
             bw.Write((byte)(TimeSpan.FromMinutes(alarmDelay3).Hours));
             bw.Write((byte)(TimeSpan.FromMinutes(alarmDelay3).Minutes));
 
@@ -759,25 +758,25 @@ namespace LMView
                 byte[] rawStartTime = new byte[8];
                 System.Buffer.BlockCopy(raw, 20, rawStartTime, 0, 8);             
 
-                string strStartTimeMonth = HexEncoding.ToString(rawStartTime );   // get device start time in hexa decimal format
+                string strStartTime = HexEncoding.ToString(rawStartTime );   // get device start time in hexa decimal format
 
-                strStartTimeMonth = strStartTimeMonth.Substring(2, 12);
+                strStartTime = strStartTime.Substring(2, 12);
                 byte[] rawEndTime = new byte[8];
                 System.Buffer.BlockCopy(raw, 28, rawEndTime, 0, 8);    
-                string strEndTimeMonth = HexEncoding.ToString(rawEndTime);
-                strEndTimeMonth = strEndTimeMonth.Substring(2, 12);
+                string strEndTime = HexEncoding.ToString(rawEndTime);
+                strEndTime = strEndTime.Substring(2, 12);
     
                 Stream s = new MemoryStream(raw);
                 // 36 = 10 + 10 + 8 + 8, the first field after the two names and two times.
                 s.Seek(36, SeekOrigin.Begin);   
 
-                DateTime devStartTimeMonth = DateTime.ParseExact(strStartTimeMonth, Constants.RTC_FORMAT, null);          
-                DateTime devEndTimeMonth = DateTime.ParseExact(strEndTimeMonth, Constants.RTC_FORMAT, null);      
+                DateTime devStartTime = DateTime.ParseExact(strStartTime, Constants.RTC_FORMAT, null);          
+                DateTime devEndTime = DateTime.ParseExact(strEndTime, Constants.RTC_FORMAT, null);      
 
                 // Current time comes from a separate clock read, not from the configuration block.
                 long currentTime = getDeviceRTC().Ticks; 
-                long startTime   = devStartTimeMonth.Ticks; 
-                long stopTime    = devEndTimeMonth.Ticks; 
+                long startTime   = devStartTime.Ticks; 
+                long stopTime    = devEndTime.Ticks; 
  
                 int interval = readShort(s);      
                 int numberOfReadingsRemaining = readInt(s);
@@ -1066,18 +1065,18 @@ namespace LMView
                 f.seek(54+startPositionLittleMasterFile);
                 // The tick value minus this fixed offset is divided by 10000 to turn 100 ns ticks
                 // into milliseconds, e.g. 10,000,000 ticks beyond the offset become 1000.
-                f.writeLong( (dev_RTC.Ticks - 621356166000000000L) / 10000 );//writelong writes 8 bytes.
+                f.writeLong( (dev_RTC.Ticks - 621356166000000000L) / TimeSpan.TicksPerMillisecond );//writelong writes 8 bytes.
                                 
                 //          
                 // Writing Batch Start Time to the File          
                 //                
                 f.seek(62+startPositionLittleMasterFile);         
-                f.writeLong((startTime - 621356166000000000L) / 10000);//writelong writes 8 bytes.
+                f.writeLong((startTime - 621356166000000000L) / TimeSpan.TicksPerMillisecond);//writelong writes 8 bytes.
                 //          
                 // Writing Batch End Time to the File          
                 //          
                 f.seek(70+startPositionLittleMasterFile);         
-                f.writeLong((stopTime - 621356166000000000L) / 10000);//writelong writes 8 bytes.
+                f.writeLong((stopTime - 621356166000000000L) / TimeSpan.TicksPerMillisecond);//writelong writes 8 bytes.
                 //          
                 // Writing Sample Interval to the File          
                 //          
@@ -1133,9 +1132,9 @@ namespace LMView
 
                 // The time zone display name is written unbounded from 178 onward. The history
                 // writes that follow start again at 302.
-                String platform = Constants.objTimeZoneInfo.DisplayName;          
-                byte[] rawPlatform = ENCODING.GetBytes( platform );          
-                f.write( rawPlatform ); 
+                String timeZoneName = Constants.objTimeZoneInfo.DisplayName;          
+                byte[] rawTimeZoneName = ENCODING.GetBytes( timeZoneName );          
+                f.write( rawTimeZoneName ); 
 
                 f.seek(302+startPositionLittleMasterFile);
 
@@ -1170,7 +1169,7 @@ namespace LMView
                     // then hour/minute pairs for alarm duration and trigger 1-3 (12 bytes), status
                     // (1) and 2 spare bytes.
                     int day =  readByte(s) ;
-                    GeneralUtility.TraceService("HistoryReportData.log", "Day: " + ((short)day));
+                    GeneralUtility.TraceService("HistoryReportData.log", "Day: " + day);
 
                     double dMinTemp = readShort(s) / 100d;
                     GeneralUtility.TraceService("HistoryReportData.log", "dMinTemp: " + dMinTemp);
@@ -1179,7 +1178,7 @@ namespace LMView
                     GeneralUtility.TraceService("HistoryReportData.log", "dMaxTemp: " + dMaxTemp);
 
                     int alarmduration1Hr = readByte (s);        
-                    GeneralUtility.TraceService("HistoryReportData.log", "alarmduration1Hr: " + ((short)alarmduration1Hr));
+                    GeneralUtility.TraceService("HistoryReportData.log", "alarmduration1Hr: " + alarmduration1Hr);
 
                     int alarmduration1Min = readByte (s);
                     GeneralUtility.TraceService("HistoryReportData.log", "alarmduration1Min: " + alarmduration1Min);
@@ -1384,8 +1383,7 @@ namespace LMView
         private bool IsDataCompleted(byte[] byteArr)
         {
             byte byteValidator = 255;
-            bool res = byteArr.All(x => x == byteValidator);
-            return res;
+            return byteArr.All(x => x == byteValidator);
         }
 
 
@@ -1421,8 +1419,7 @@ namespace LMView
                 Array.Copy(dataArr, j, arr, 0, arr.Length);
                 byte byteValidator = 255;
 
-                bool res = arr.All(x => x == byteValidator);
-                if (res)
+                if (arr.All(x => x == byteValidator))
                 {
                     i = j;
                     break;
@@ -1757,8 +1754,7 @@ namespace LMView
 
         public string RampTest()
         {
-            string retPortflag =  objModbus.RampTest();
-            return retPortflag;
+            return objModbus.RampTest();
         }
 
         private static readonly Object _locker = new Object();

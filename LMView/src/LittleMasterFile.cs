@@ -127,7 +127,7 @@ namespace LMView
         /// Same as readShort but without the byte swap, so the value is read in the machine's own
         /// (little-endian) order.
         /// </summary>
-        public short readShort1()
+        public short readShortLittleEndian()
         {
             byte[] sh = br.ReadBytes(2);
             return BitConverter.ToInt16(sh, 0);
@@ -139,8 +139,7 @@ namespace LMView
         /// </summary>
         public void writeShort(short v)
         {
-            byte[] sh = new byte[2];
-            sh = BitConverter.GetBytes(v);
+            byte[] sh = BitConverter.GetBytes(v);
             Array.Reverse(sh);
             aqwireFile.Write(sh);
             writeMD5();
@@ -151,8 +150,7 @@ namespace LMView
         /// </summary>
         public void writeChar(char v)
         {
-            byte[] sh = new byte[2];
-            sh = BitConverter.GetBytes(v);
+            byte[] sh = BitConverter.GetBytes(v);
             Array.Reverse(sh);
             aqwireFile.Write(sh);
             writeMD5();
@@ -160,8 +158,7 @@ namespace LMView
 
         public void writeLong(long v)
         {
-            byte[] lng = new byte[8];
-            lng = BitConverter.GetBytes(v);
+            byte[] lng = BitConverter.GetBytes(v);
             Array.Reverse(lng);
             aqwireFile.Write(lng);
             writeMD5();
@@ -169,8 +166,7 @@ namespace LMView
 
         public void writeDouble(double v)
         {
-            byte[] d = new byte[8];
-            d = BitConverter.GetBytes(v);
+            byte[] d = BitConverter.GetBytes(v);
             Array.Reverse(d);
             aqwireFile.Write(d);
             writeMD5();
@@ -183,7 +179,6 @@ namespace LMView
         public bool checkMD5()
         {
             long len = fs.Length;
-            long pos = fs.Position;
 
             // A file shorter than its 16-byte header cannot hold a checksum.
             if (len < 16)

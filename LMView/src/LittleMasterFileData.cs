@@ -27,7 +27,7 @@ namespace LMView
         private BinaryReader br;
         private short headerSize;
         private short byteOrderMark;
-        private short unitSize;
+        private short unitCode;
         private short deviceCount;
         private string operatorName;
         private string batchName;
@@ -66,7 +66,7 @@ namespace LMView
         /// Start value for reading timestamps; each device's header start time replaces it before
         /// its readings are stamped.
         /// </summary>
-        private DateTime dtStartDateTimeToDisplay = DateTime.Parse(string.Format("{0} 00:00:00", "01/27/2011"),
+        private DateTime dtStartDateTimeToDisplay = DateTime.Parse("01/27/2011 00:00:00",
                                                              System.Globalization.CultureInfo.GetCultureInfo("en-US"));
         private string stDateTime = "";
         private Dictionary<string, string> dicTagRemarks;
@@ -87,7 +87,7 @@ namespace LMView
             }
             catch (IOException ex)
             {
-                __message = ex.Message.ToString();
+                __message = ex.Message;
                 // Depends on the English text of the system message, so a localized Windows will
                 // rethrow instead of returning true.
                 if (__message.Contains("The process cannot access the file"))
@@ -114,7 +114,7 @@ namespace LMView
                 fs.Seek(16, SeekOrigin.Begin);
                 deviceCount = readShort();
                 long prevPos = 0;
-                for (int db = 0; db < deviceCount; db++)
+                for (int deviceIndex = 0; deviceIndex < deviceCount; deviceIndex++)
                 {
                     LMDevice device = new LMDevice();
                     BatchConfiguration batchConfiguration = new BatchConfiguration();
@@ -178,9 +178,9 @@ namespace LMView
                     alarmTemp3 = readDouble();
                     batchConfiguration.setAlarmTemp3(alarmTemp3);
                     fs.Seek(146 + prevPos, SeekOrigin.Begin);
-                    unitSize = readShort();
+                    unitCode = readShort();
                     // Zero means Celsius; any other value means Fahrenheit.
-                    batchConfiguration.setUnit(unitSize == 0 ? 'C' : 'F');
+                    batchConfiguration.setUnit(unitCode == 0 ? 'C' : 'F');
                     fs.Seek(158 + prevPos, SeekOrigin.Begin);
                     productCode = readString(6);
                     // Keeps the first 5 of the 6 characters read.
@@ -353,7 +353,7 @@ namespace LMView
 
         public char getUnit()
         {
-            return unitSize == 0 ? 'C' : 'F';
+            return unitCode == 0 ? 'C' : 'F';
         }
 
         public double getAlarmTemp1()
@@ -434,7 +434,7 @@ namespace LMView
         /// </summary>
         private DateTime getDateTime(long lDateTime)
         {
-            long dt = (lDateTime * 10000) + 621356166000000000L;
+            long dt = (lDateTime * TimeSpan.TicksPerMillisecond) + 621356166000000000L;
             return new DateTime(dt);
         }
 
@@ -458,7 +458,7 @@ namespace LMView
                     i++;
                     dtData[i] = getDateTime(startTime + i * interval * 1000);
                     fs.Seek(index, SeekOrigin.Begin);
-                    temperature[i] = (double)(readShort() / 100.0);
+                    temperature[i] = readShort() / 100.0;
                 }
                 arrData.Add(dtData);
                 arrData.Add(temperature);
@@ -476,9 +476,9 @@ namespace LMView
                     i++;
                     dtData[i] = getDateTime(startTime + i * interval * 1000);
                     fs.Seek(index, SeekOrigin.Begin);
-                    temperature[i] = (double)(readShort() / 100.0);
+                    temperature[i] = readShort() / 100.0;
                     fs.Seek(index + 2, SeekOrigin.Begin);
-                    humidity[i] = (double)(readShort() / 100.0);
+                    humidity[i] = readShort() / 100.0;
                 }
                 arrData.Add(dtData);
                 arrData.Add(temperature);
@@ -630,7 +630,7 @@ namespace LMView
                             dateTime.Add(dtStartDateTimeToDisplay);
                             GeneralUtility.TraceService("ReadFileData.log", (index + 1).ToString() + " Normal data : " + dtStartDateTimeToDisplay.ToString() + " , " + data.ToString());
                             dtStartDateTimeToDisplay = dtStartDateTimeToDisplay.AddSeconds(interval);
-                            al.Add((double)(data / divideBy));
+                            al.Add(data / divideBy);
                         }
 
                         // Reading stops here and the stream is left just after the marker, which

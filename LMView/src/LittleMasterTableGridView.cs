@@ -11,7 +11,7 @@ namespace LMView
     {
         private LittleMasterDataTable littleMasterTableModel;
         private long stopDateTime;
-        private long minDateTime; 
+        private long minMaxDateTime; 
 
         public LittleMasterTableGridView()
         {
@@ -24,7 +24,7 @@ namespace LMView
             // Turns the millisecond stop time into DateTime ticks: multiply by 10000 (100 ns per
             // tick), then add a fixed offset. The same conversion is used in
             // LittleMasterDataTable.getDateTime.
-            stopDateTime = littleMasterTableModel.getEndDate() * 10000 + 621356166000000000;
+            stopDateTime = littleMasterTableModel.getEndDate() * TimeSpan.TicksPerMillisecond + 621356166000000000;
         }
 
         /// <summary>
@@ -58,14 +58,14 @@ namespace LMView
 
                 file.Write(file.NewLine);
                 // Header
-                int stripCount = dataTable.Columns.Count;
-                for (int i = 0; i < stripCount; i++)
+                int dataColumnCount = dataTable.Columns.Count;
+                for (int i = 0; i < dataColumnCount; i++)
                 {
                     // Column names contain a newline between the serial number and the field name,
                     // which would split a CSV header line.
                     string coloumname = dataTable.Columns[i].ColumnName?.Replace("\n", " ")?.Replace("\r", "");
                     file.Write(coloumname);
-                    if (i < stripCount - 1)
+                    if (i < dataColumnCount - 1)
                         file.Write(",");
                 }
                 file.Write(file.NewLine);
@@ -161,7 +161,7 @@ namespace LMView
             int count = 0;
             double firstValue = -Ea / R;
             double numerator = 0;
-            double mean = 0;
+            double mkt = 0;
 
             for (int rowIndex = 0; rowIndex < rows; rowIndex++)
             {
@@ -169,23 +169,17 @@ namespace LMView
                 if ((tempDateTime.Ticks >= littleMasterTableModel.filterMinDateTime.Ticks) && (tempDateTime.Ticks <= littleMasterTableModel.filterMaxDateTime.Ticks))
                 {
                     double tempValue = (double)littleMasterTableModel.getValueAt(rowIndex, column);
-                    double mainValue = tempValue * R;
-                    double denominator = -Ea;
-                    double denominatorValue = denominator / mainValue;
-                    double middleValuee = Math.Exp(denominatorValue);
-                    numerator = numerator + middleValuee;
+                    numerator = numerator + Math.Exp(-Ea / (tempValue * R));
                     count++;
                 }
             }
             // If no row falls in the range, count is 0 and the result is NaN.
-            double middleValue1 = numerator / count;
-            double middleValue2 = Math.Log(middleValue1);
-            mean = firstValue / middleValue2;
+            mkt = firstValue / Math.Log(numerator / count);
 
             // Rounds to two decimals by formatting and parsing in the current culture, e.g. 24.567
             // becomes 24.57.
-            mean = Double.Parse(string.Format("{0:F}", mean));
-            return mean;
+            mkt = Double.Parse(string.Format("{0:F}", mkt));
+            return mkt;
         }
 
         public double getMinimum(int column)
@@ -196,7 +190,7 @@ namespace LMView
             double minimum = Double.MaxValue;
             // If no row is in range, the recorded timestamp stays at the stop time. Ties keep the
             // earliest matching row because the comparison is strict.
-            minDateTime = stopDateTime;
+            minMaxDateTime = stopDateTime;
             for (int rowIndex = 0; rowIndex < littleMasterTableModel.getRowCount(); rowIndex++)
             {
                 DateTime tempDateTime = (DateTime)littleMasterTableModel.getValueAt(rowIndex, 0);
@@ -206,7 +200,7 @@ namespace LMView
                     if (tempValue < minimum)
                     {
                         minimum = tempValue;
-                        minDateTime = tempDateTime.Ticks;
+                        minMaxDateTime = tempDateTime.Ticks;
                     }
                 }
             }
@@ -221,7 +215,7 @@ namespace LMView
             double maximum = Double.MinValue;
             // This writes the same field as getMinimum, so minmaxDateTime reports the timestamp
             // from whichever of the two ran last.
-            minDateTime = stopDateTime;
+            minMaxDateTime = stopDateTime;
             for (int rowIndex = 0; rowIndex < littleMasterTableModel.getRowCount(); rowIndex++)
             {
                 DateTime tempDateTime = (DateTime)littleMasterTableModel.getValueAt(rowIndex, 0);
@@ -231,7 +225,7 @@ namespace LMView
                     if (tempValue > maximum)
                     {
                         maximum = tempValue;
-                        minDateTime = tempDateTime.Ticks;
+                        minMaxDateTime = tempDateTime.Ticks;
                     }
                 }
             }
@@ -266,7 +260,7 @@ namespace LMView
         /// </summary>
         public DateTime minmaxDateTime()
         {
-            return new DateTime(minDateTime);
+            return new DateTime(minMaxDateTime);
         }
     }
 }

@@ -154,7 +154,7 @@ namespace LMView
             // for each row.
             for (int i = 0; i < getDataLength(); i++)
             {
-                DateTime date = (DateTime)getValueAt(0, i, 0);
+                DateTime date = (DateTime)getValueAt(0, i, DATE_AND_TIME_FIELD);
                 // Both filter bounds are inclusive. An unset filter is default(DateTime), so the
                 // maximum bound excludes every row until filterMaxDateTime is assigned.
                 if (date.Ticks >= filterMinDateTime.Ticks && date.Ticks <= filterMaxDateTime.Ticks)
@@ -162,10 +162,10 @@ namespace LMView
                     dataRow = this.NewRow();
                     for (int j = 0; j < lstLMDevice.Count; j++)
                     {
-                        LMDevice lmDevice = (LMDevice)lstLMDevice[j];
+                        LMDevice lmDevice = lstLMDevice[j];
                         // The column name must match the serial number, a newline and "Temperature
                         // (C)" exactly, or the assignment throws.
-                        dataRow[lmDevice.SerialNumber + "\n" + getColumnName(1)] = Double.Parse(String.Format("{0:F}", getValueAt(j, i, 1)));
+                        dataRow[lmDevice.SerialNumber + "\n" + getColumnName(TEMPERATURE_DEGC_FIELD)] = Double.Parse(String.Format("{0:F}", getValueAt(j, i, TEMPERATURE_DEGC_FIELD)));
                     }
                     this.Rows.Add(dataRow);
                 }

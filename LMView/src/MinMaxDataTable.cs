@@ -165,7 +165,6 @@ namespace LMView
         /// <returns>data</returns>
         public Object getValueAt(int iDeviceNo, int iRow, int iCol)
         {
-            string sDayMinTime = "";
             if (lstLMDevice != null)
             {
                 if (iRow == 0)
@@ -184,8 +183,7 @@ namespace LMView
                     // falls on Day 1. For example, 36 hours after the start gives Days = 1, which
                     // shows as Day 2.
                     int iDayCount = tsDiff.Days + 1;
-                    sDayMinTime = "Day " + iDayCount.ToString() + " - " + dtMinDateTime.ToString("HH:mm:ss");
-                    return sDayMinTime;
+                    return "Day " + iDayCount.ToString() + " - " + dtMinDateTime.ToString("HH:mm:ss");
                 }
                 else if (iRow == 1)
                     return string.Format("{0:0.00}", getMinimum(iDeviceNo, iCol));
@@ -197,8 +195,7 @@ namespace LMView
 
                     TimeSpan tsDiff = dtMaxDateTime.Subtract(dtStartDateTime);
                     int iDayCount = tsDiff.Days + 1;
-                    sDayMinTime = "Day " + iDayCount.ToString() + " - " + dtMaxDateTime.ToString("HH:mm:ss");
-                    return sDayMinTime;
+                    return "Day " + iDayCount.ToString() + " - " + dtMaxDateTime.ToString("HH:mm:ss");
                 }
 
                 else if (iRow == 3)
@@ -239,18 +236,14 @@ namespace LMView
 
             for (int iRow = 0; iRow < iRowCount; iRow++)
             {
-                DateTime date = (DateTime)littleMasterDataTable.getValueAt(0, iRow, 0);
+                DateTime date = (DateTime)littleMasterDataTable.getValueAt(0, iRow, DATE_AND_TIME_FIELD);
 
                 // Uses the source table's own filter window, not the filterMinDateTime and
                 // filterMaxDateTime properties of this class.
                 if (date.Ticks >= littleMasterDataTable.filterMinDateTime.Ticks && date.Ticks <= littleMasterDataTable.filterMaxDateTime.Ticks)
                 {
                     double dataTemperature = (double)littleMasterDataTable.getValueAt(iDeviceNo, iRow, column) + 273.15;
-                    double A = dataTemperature * R;
-                    double B = -dActivationEnergy;
-                    double C = B / A;
-                    double D = Math.Exp(C);
-                    dSum += D;
+                    dSum += Math.Exp(-dActivationEnergy / (dataTemperature * R));
                     iTotal++;
                 }
             }
@@ -300,7 +293,7 @@ namespace LMView
                     dataRow = this.NewRow();
                     for (int j = 0; j < lstLMDevice.Count; j++)
                     {
-                        LMDevice lmDevice = (LMDevice)lstLMDevice[j];
+                        LMDevice lmDevice = lstLMDevice[j];
                         for (int k = 1; k < iColumnCount; k++)
                         {
                             // The DataTable column name joins the serial number and the column
@@ -337,7 +330,7 @@ namespace LMView
             minDateTime = stopDateTime;
             for (int iRow = 0; iRow < littleMasterDataTable.getRowCount(); iRow++)
             {
-                DateTime date = (DateTime)littleMasterDataTable.getValueAt(0, iRow, 0);
+                DateTime date = (DateTime)littleMasterDataTable.getValueAt(0, iRow, DATE_AND_TIME_FIELD);
                 DateTime dtStartDateTime = new DateTime(littleMasterDataTable.getStartDate() * TimeSpan.TicksPerMillisecond + 621356166000000000);
 
                 TimeSpan tsDiff = date.Subtract(dtStartDateTime);
@@ -372,7 +365,7 @@ namespace LMView
             maxDateTime = stopDateTime;
             for (int iRow = 0; iRow < littleMasterDataTable.getRowCount(); iRow++)
             {
-                DateTime date = (DateTime)littleMasterDataTable.getValueAt(0, iRow, 0);
+                DateTime date = (DateTime)littleMasterDataTable.getValueAt(0, iRow, DATE_AND_TIME_FIELD);
                 DateTime dtStartDateTime = new DateTime(littleMasterDataTable.getStartDate() * TimeSpan.TicksPerMillisecond + 621356166000000000);
 
                 TimeSpan tsDiff = date.Subtract(dtStartDateTime);
@@ -407,7 +400,7 @@ namespace LMView
             // maximum.
             for (int iRow = 0; iRow < littleMasterDataTable.getRowCount(); iRow++)
             {
-                DateTime date = (DateTime)littleMasterDataTable.getValueAt(0, iRow, 0);
+                DateTime date = (DateTime)littleMasterDataTable.getValueAt(0, iRow, DATE_AND_TIME_FIELD);
 
                 double dDataValue = (double)littleMasterDataTable.getValueAt(iDeviceNo, iRow, iColumn);
                 dSum += dDataValue;

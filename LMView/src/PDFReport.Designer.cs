@@ -624,11 +624,11 @@ namespace LMView
 			{
 				char chr = chrArr[chrArr.Length - 1];
 
-				if (e.KeyValue == 13 && charLength > 60) charLength = charLength - 60;
+				if (e.KeyCode == Keys.Enter && charLength > 60) charLength = charLength - 60;
 
 				//Handel Backspace  
 
-				if (e.KeyValue == 8)
+				if (e.KeyCode == Keys.Back)
 				{
 					if (Convert.ToInt16(chr) == 10)
 					{
@@ -638,7 +638,7 @@ namespace LMView
 
 
 				//Handel Delete
-				if (e.KeyValue == 46)
+				if (e.KeyCode == Keys.Delete)
 				{
 					char[] chrArrnow = this.textBoxSummary.Text.ToCharArray();
 					try

@@ -64,10 +64,6 @@ namespace LMView
 		// function to generate Pdf Report .................
 		public byte[] GenerateReport()
 		{
-			// initialize parameters
-			System.IO.MemoryStream output = null;
-			byte[] return_value = null;
-
 			try
 			{
 
@@ -124,9 +120,8 @@ namespace LMView
 			MessageBox.Show("PDF report generated successfully.", "Generate Report", MessageBoxButtons.OK, MessageBoxIcon.Information);
 			// Opens the finished file with whatever program the shell associates with PDF files.
 			System.Diagnostics.Process.Start(this.objReportInfo.ReportPath);
-			// The report is written to ReportPath. This value is never assigned, so callers get
-			// null here as well as on failure.
-			return return_value;
+			// The report is written to ReportPath, so callers get null here as well as on failure.
+			return null;
 		}
 
 		// Set the PDF Page margins
@@ -226,7 +221,7 @@ namespace LMView
 
 					PdfPTable summaryTable = new PdfPTable(3);
 					summaryTable.WidthPercentage = 65;
-					summaryTable.HorizontalAlignment = 0;
+					summaryTable.HorizontalAlignment = Element.ALIGN_LEFT;
 					summaryTable.SpacingBefore = 15f;
 					
 					string[] headers = new string[] { "Data Points", "Starting Time", "Last Record Time" };
@@ -234,11 +229,11 @@ namespace LMView
 
 					// With an empty table, Rows[0] on the next line throws. The catch below logs
 					// it, and this section keeps its heading but has no table.
-					this.objReportFormat.createCell(summaryTable, this.objReportInfo.CombineDataTable.Rows.Count.ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 0, 1, 5, ReportConstants.REPORT_TABLE_LEADING);
+					this.objReportFormat.createCell(summaryTable, this.objReportInfo.CombineDataTable.Rows.Count.ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
 					// Start and end times come from the first and last rows as stored, so the
 					// table must already be in time order.
-					this.objReportFormat.createCell(summaryTable, this.objReportInfo.CombineDataTable.Rows[0]["Day And Time(HH:mm:ss)"].ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 0, 1, 5, ReportConstants.REPORT_TABLE_LEADING);
-					this.objReportFormat.createCell(summaryTable, this.objReportInfo.CombineDataTable.Rows[this.objReportInfo.CombineDataTable.Rows.Count - 1]["Day And Time(HH:mm:ss)"].ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 0, 1, 5, ReportConstants.REPORT_TABLE_LEADING);
+					this.objReportFormat.createCell(summaryTable, this.objReportInfo.CombineDataTable.Rows[0]["Day And Time(HH:mm:ss)"].ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
+					this.objReportFormat.createCell(summaryTable, this.objReportInfo.CombineDataTable.Rows[this.objReportInfo.CombineDataTable.Rows.Count - 1]["Day And Time(HH:mm:ss)"].ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
 
 					sec1.Add(summaryTable);
 					sec1.Add(blankline);
@@ -259,7 +254,7 @@ namespace LMView
 
 					PdfPTable summaryTable = new PdfPTable(5);
 					summaryTable.WidthPercentage = 65;
-					summaryTable.HorizontalAlignment = 0;
+					summaryTable.HorizontalAlignment = Element.ALIGN_LEFT;
 					summaryTable.SpacingBefore = 15f;
 
 					string[] headers = new string[] { "Minimum", "Maximum", "Average", "Mean ± Std Deviation", "MKT" };
@@ -293,11 +288,11 @@ namespace LMView
 						MKT = Constants.GetFormatedValue(Convert.ToString(this.GetUnitConvertedTempValue(Constants.calculateMKT(this.objReportInfo.CombineDataTable, this.objReportInfo.ActivationEnergy)))) + this.strUnit;
 					}
 
-					this.objReportFormat.createCell(summaryTable, minimum, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 0, 1, 5, ReportConstants.REPORT_TABLE_LEADING);
-					this.objReportFormat.createCell(summaryTable, maximum, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 0, 1, 5, ReportConstants.REPORT_TABLE_LEADING);
-					this.objReportFormat.createCell(summaryTable, average, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 0, 1, 5, ReportConstants.REPORT_TABLE_LEADING);
-					this.objReportFormat.createCell(summaryTable, avgAndStd, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 0, 1, 5, ReportConstants.REPORT_TABLE_LEADING);
-					this.objReportFormat.createCell(summaryTable, MKT, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 0, 1, 5, ReportConstants.REPORT_TABLE_LEADING);
+					this.objReportFormat.createCell(summaryTable, minimum, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
+					this.objReportFormat.createCell(summaryTable, maximum, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
+					this.objReportFormat.createCell(summaryTable, average, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
+					this.objReportFormat.createCell(summaryTable, avgAndStd, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
+					this.objReportFormat.createCell(summaryTable, MKT, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, Element.ALIGN_LEFT, 1, Element.ALIGN_MIDDLE, ReportConstants.REPORT_TABLE_LEADING);
 
 					sec1.Add(summaryTable);
 					sec1.Add(blankline);
@@ -412,7 +407,7 @@ namespace LMView
 		{
 			// initialize parameters
 			double stdDevValue = 0;
-			double tmp = 0;
+			double sumOfSquares = 0;
 			int count = 0;
 			try
 			{
@@ -424,10 +419,10 @@ namespace LMView
 					if (double.IsNaN(dblTempValue))
 						continue;
 					count++;
-					tmp += ((dblTempValue - average) * (dblTempValue - average));
+					sumOfSquares += ((dblTempValue - average) * (dblTempValue - average));
 				}
 				// retur  Standard deviation
-				stdDevValue = Math.Sqrt(tmp / count);
+				stdDevValue = Math.Sqrt(sumOfSquares / count);
 			}
 			catch (Exception exp2)
 			{
@@ -452,7 +447,7 @@ namespace LMView
 				int totalCount = lstBatchDataWithAlarm.Count;
 
 				// (-activationFactor / (R * tempKelvin))
-				double factorOne = -activationFactor / 0.0083144;
+				double factorOne = -activationFactor / gasConstant;
 
 				// calculate mean kinetic temp
 				double sum = 0;
@@ -476,7 +471,7 @@ namespace LMView
 					double factor = -activationFactor;
 
 					// compute (-activationFactor / (R * tempKelvin))
-					double mainFactor = (double)factor / tmpFactor;
+					double mainFactor = factor / tmpFactor;
 
 					// compute e ^ (-activationFactor / (R * tempKelvin))
 					double value = Math.Exp(mainFactor);
@@ -486,13 +481,13 @@ namespace LMView
 					counter++;
 				}
 				// divide by total number and find log of it
-				double lnMeanKineticTemp = sum / counter;
+				double meanExpFactor = sum / counter;
 				// MKT = (-Ea/R) / ln(mean of e^(-Ea/(R·T))). For a single sample at 25 °C the
 				// result is 298.15 K, which is 25.00 °C after the conversion below.
-				double tmp = Math.Log(lnMeanKineticTemp);
+				double lnMeanExpFactor = Math.Log(meanExpFactor);
 
 				// get MKT
-				result = factorOne / tmp;
+				result = factorOne / lnMeanExpFactor;
 				result -= 273.15;
 				// Rounds to two decimals through a formatted string, so the value goes through the
 				// current culture twice.
@@ -524,126 +519,125 @@ namespace LMView
 				// Every row must fill exactly 12 cells. Header row: 4 blanks, 3 alarm captions
 				// each spanning 2 columns, then 2 blanks. Second row: 12 captions. Data rows:
 				// number, 10 values and an empty remarks cell.
-				PdfPTable footerTable = new PdfPTable(12);
-				footerTable.WidthPercentage = 100;
-				footerTable.HorizontalAlignment = 1;
-				footerTable.SpacingBefore = 3f;
-				footerTable.TotalWidth = document.PageSize.Width * (98f) / (100f);
+				PdfPTable dailySummaryTable = new PdfPTable(12);
+				dailySummaryTable.WidthPercentage = 100;
+				dailySummaryTable.HorizontalAlignment = Element.ALIGN_CENTER;
+				dailySummaryTable.SpacingBefore = 3f;
+				dailySummaryTable.TotalWidth = document.PageSize.Width * (98f) / (100f);
 
-				float p1 = footerTable.TotalWidth / 100;
+				float onePercent = dailySummaryTable.TotalWidth / 100;
 				// Relative widths adding up to 85. The number column is 3/85 of the table, each
 				// value column 7/85, and the remarks column 12/85.
-				float[] widthsChartTable = new float[] { 3 * p1, 7 * p1, 7 * p1, 7 * p1, 7 * p1, 7 * p1, 7 * p1, 7 * p1, 7 * p1, 7 * p1, 7 * p1, 12 * p1 };
-				footerTable.SetWidths(widthsChartTable);
+				float[] columnWidths = new float[] { 3 * onePercent, 7 * onePercent, 7 * onePercent, 7 * onePercent, 7 * onePercent, 7 * onePercent, 7 * onePercent, 7 * onePercent, 7 * onePercent, 7 * onePercent, 7 * onePercent, 12 * onePercent };
+				dailySummaryTable.SetWidths(columnWidths);
 
 				// This array is never used; the header text comes from the cell calls below.
 				string[] headers = new string[] { "Sr. No.", "Date", "Events", "Events", "Average Temperature", "Minimum Temperature", "Cumulative Time", "Alarm Trigger Time", "Maximum Temperature", "Cumulative Time", "Alarm Trigger Time", "Remarks/Action Taken" };
-				this.objReportFormat.createPdfPCell(footerTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, 0, 1);
-				this.objReportFormat.createPdfPCell(footerTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, 0, 1);
-				this.objReportFormat.createPdfPCell(footerTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, 0, 1);
-				this.objReportFormat.createPdfPCell(footerTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, 0, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, PdfPCell.NO_BORDER, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, PdfPCell.NO_BORDER, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, PdfPCell.NO_BORDER, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, PdfPCell.NO_BORDER, 1);
 
-				this.objReportFormat.createPdfPCell(footerTable, "Alarm 1", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 2);
-				this.objReportFormat.createPdfPCell(footerTable, "Alarm 2", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 2);
-				this.objReportFormat.createPdfPCell(footerTable, "Alarm 3", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 2);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Alarm 1", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 2);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Alarm 2", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 2);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Alarm 3", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 2);
 
-				this.objReportFormat.createPdfPCell(footerTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, 0, 1);
-				this.objReportFormat.createPdfPCell(footerTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, 0, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, PdfPCell.NO_BORDER, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, " ", true, ReportConstants.DATA_TABLE_HEADER_FONT, null, 20f, PdfPCell.NO_BORDER, 1);
 
-				this.objReportFormat.createPdfPCell(footerTable, "No.", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Day", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Min Temperature", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Max Temperature", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Duration", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Alarm Trigger Time", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Duration", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Alarm Trigger Time", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Duration", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Alarm Trigger Time", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Alarm Status", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
-				this.objReportFormat.createPdfPCell(footerTable, "Signature / Remarks / Action taken", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, 15, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "No.", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Day", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Min Temperature", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Max Temperature", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Duration", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Alarm Trigger Time", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Duration", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Alarm Trigger Time", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Duration", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Alarm Trigger Time", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Alarm Status", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
+				this.objReportFormat.createPdfPCell(dailySummaryTable, "Signature / Remarks / Action taken", true, ReportConstants.DATA_TABLE_HEADER_FONT, Color.LIGHT_GRAY, 20f, PdfPCell.BOX, 1);
 
-				List<PDFData> lstPDFData = new List<PDFData>();
 				// One row per entry, numbered from 1 in list order.
-				lstPDFData = this.objReportInfo.LMDevice.PDFData;
+				List<PDFData> lstPDFData = this.objReportInfo.LMDevice.PDFData;
 				int count = 1;
 				foreach (PDFData pDFData in lstPDFData)
 				{
-					this.objReportFormat.createPdfPCell(footerTable, (count++) + "", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 1);
+					this.objReportFormat.createPdfPCell(dailySummaryTable, (count++) + "", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 1);
 					// A day of 255 means the day was not recorded. The 10 value cells are filled
 					// with dashes so the row still has 12 cells.
 					if (pDFData.Day == 255) // not recorded
 					{
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 1);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 1);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
-						this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 1);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 1);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 					}
 					else
 					{
-						this.objReportFormat.createPdfPCell(footerTable, "Day " + pDFData.Day.ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 1);
-						this.objReportFormat.createPdfPCell(footerTable, Constants.GetFormatedValue(Convert.ToString(this.GetUnitConvertedTempValue(pDFData.MinValue))) + this.strUnit, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 1);
-						this.objReportFormat.createPdfPCell(footerTable, Constants.GetFormatedValue(Convert.ToString(this.GetUnitConvertedTempValue(pDFData.MaxValue))) + this.strUnit, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, "Day " + pDFData.Day.ToString(), false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 1);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, Constants.GetFormatedValue(Convert.ToString(this.GetUnitConvertedTempValue(pDFData.MinValue))) + this.strUnit, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 1);
+						this.objReportFormat.createPdfPCell(dailySummaryTable, Constants.GetFormatedValue(Convert.ToString(this.GetUnitConvertedTempValue(pDFData.MaxValue))) + this.strUnit, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 
 						// A value of 255 in either the hour or the minute byte means there is no
 						// reading, and a dash is shown.
 						if (pDFData.Alarmduration1Hr == 255 || pDFData.Alarmduration1Min == 255)	// NA
 						{
-							this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 						else
 						{
-							this.objReportFormat.createPdfPCell(footerTable, pDFData.Alarmduration1Hr.ToString() + " hr " + pDFData.Alarmduration1Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);							
+							this.objReportFormat.createPdfPCell(dailySummaryTable, pDFData.Alarmduration1Hr.ToString() + " hr " + pDFData.Alarmduration1Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);							
 						}
 						if (pDFData.AlarmTrigger1Hr == 255 || pDFData.AlarmTrigger1Min == 255)	// NA
 						{
-							this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 						else
 						{
-							this.objReportFormat.createPdfPCell(footerTable, pDFData.AlarmTrigger1Hr.ToString() + " hr " + pDFData.AlarmTrigger1Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, pDFData.AlarmTrigger1Hr.ToString() + " hr " + pDFData.AlarmTrigger1Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 
 						if (pDFData.Alarmduration2Hr == 255 || pDFData.Alarmduration2Min == 255)	// NA
 						{
-							this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 						else
 						{
-							this.objReportFormat.createPdfPCell(footerTable, pDFData.Alarmduration2Hr.ToString() + " hr " + pDFData.Alarmduration2Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, pDFData.Alarmduration2Hr.ToString() + " hr " + pDFData.Alarmduration2Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 
 						if (pDFData.AlarmTrigger2Hr == 255 || pDFData.AlarmTrigger2Min == 255)	// NA
 						{
-							this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 						else
 						{
-							this.objReportFormat.createPdfPCell(footerTable, pDFData.AlarmTrigger2Hr.ToString() + " hr " + pDFData.AlarmTrigger2Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, pDFData.AlarmTrigger2Hr.ToString() + " hr " + pDFData.AlarmTrigger2Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 
 						if (pDFData.Alarmduration3Hr == 255 || pDFData.Alarmduration3Min == 255)	// NA
 						{
-							this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 						else
 						{
-							this.objReportFormat.createPdfPCell(footerTable, pDFData.Alarmduration3Hr.ToString() + " hr " + pDFData.Alarmduration3Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, pDFData.Alarmduration3Hr.ToString() + " hr " + pDFData.Alarmduration3Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 
 						if (pDFData.AlarmTrigger3Hr == 255 || pDFData.AlarmTrigger3Min == 255)	// NA
 						{
-							this.objReportFormat.createPdfPCell(footerTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, "-", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 						else
 						{
-							this.objReportFormat.createPdfPCell(footerTable, pDFData.AlarmTrigger3Hr.ToString() + " hr " + pDFData.AlarmTrigger3Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, pDFData.AlarmTrigger3Hr.ToString() + " hr " + pDFData.AlarmTrigger3Min.ToString() + " mn", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 
 						
@@ -651,23 +645,23 @@ namespace LMView
 						// ALARM.
 						if (pDFData.AlarmStatus == 255 || pDFData.AlarmStatus ==0)
 						{
-							this.objReportFormat.createPdfPCell(footerTable, "OK", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, "OK", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 						else
 						{
-							this.objReportFormat.createPdfPCell(footerTable, "ALARM", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+							this.objReportFormat.createPdfPCell(dailySummaryTable, "ALARM", false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 						}
 						
 					}
 					// The remarks cell is left empty on every row, as space for a handwritten
 					// note.
-					this.objReportFormat.createPdfPCell(footerTable, string.Empty, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, 15, 0);
+					this.objReportFormat.createPdfPCell(dailySummaryTable, string.Empty, false, ReportConstants.DATA_TABLE_TEXT_FONT, null, 15f, PdfPCell.BOX, 0);
 
 				}
 				
 				Paragraph blankline = new Paragraph("  ");
 				sec1.Add(blankline);
-				sec1.Add(footerTable);
+				sec1.Add(dailySummaryTable);
 				
 				document.Add(firstChapter);
 			}
@@ -711,7 +705,7 @@ namespace LMView
 				objZedGraph.Width = width;
 
 				// The graph goes in as PNG bytes: the iTextSharp port reads no System.Drawing image.
-				iTextSharp.text.Image jpeg = iTextSharp.text.Image.GetInstance((byte[])new ImageConverter().ConvertTo(objZedGraph.GetImage(), typeof(byte[])));
+				iTextSharp.text.Image graphImage = iTextSharp.text.Image.GetInstance((byte[])new ImageConverter().ConvertTo(objZedGraph.GetImage(), typeof(byte[])));
 
 				Chapter firstChapter = new Chapter("", 1);
 
@@ -729,7 +723,7 @@ namespace LMView
 
 				Paragraph blankline = new Paragraph("  ");
 				objMainSec.Add(blankline);
-				objMainSec.Add(jpeg);
+				objMainSec.Add(graphImage);
 				//End Of Graph Generation......
 				document.Add(firstChapter);
 			}
@@ -760,7 +754,7 @@ namespace LMView
 				// sorts by text, not by time.
 				dr[0] = lstBatchData[i].DataTime.ToString(this.dateTimeFormat);
 				// The temperature is converted to the display unit when the row is stored.
-				dr[1] = this.GetUnitConvertedTempValue((double)lstBatchData[i].TempValue);
+				dr[1] = this.GetUnitConvertedTempValue(lstBatchData[i].TempValue);
 				dr[2] = lstBatchData[i].GetDataType().ToString();
 				dtTable.Rows.Add(dr);
 			}

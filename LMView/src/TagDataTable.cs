@@ -356,12 +356,7 @@ namespace LMView
          **/
         public int getDataLength()
         {
-            // The initial value is always replaced by the real count of merged tagged entries.
-            int nLength = Int32.MaxValue;
-
-            nLength = lstTaggedData.Count;
-
-            return nLength;
+            return lstTaggedData.Count;
         }
 
         /**
@@ -401,7 +396,7 @@ namespace LMView
 
             // Adds a fixed tick offset to the value converted from milliseconds to ticks, where
             // one millisecond is 10000 ticks.
-            long ticks = (lDateTime * 10000) + 621356166000000000;
+            long ticks = (lDateTime * TimeSpan.TicksPerMillisecond) + 621356166000000000;
             return new DateTime(ticks);
         }
 
@@ -414,10 +409,8 @@ namespace LMView
             this.Clear();
             // Add the stored data
             DataRow drRow;
-            int nNumofCols = Columns.Count - 1;
-            // The count comes from the chosen column order, not from the table's own columns. It
-            // is overwritten before the value above is used.
-            nNumofCols = columnList.Count;
+            // The count comes from the chosen column order, not from the table's own columns.
+            int nNumofCols = columnList.Count;
             // Rows are taken in the order of the merged tagged list, and the row index passed to
             // getValueAt is the index in that list.
             for (int i = 0; i < getDataLength(); i++)
@@ -430,8 +423,7 @@ namespace LMView
                 {
                     drRow = this.NewRow();
 
-                    // Index 0 is TAG_NAME.
-                    drRow[getColumnName(TAG_NAME)] = (string)getValueAt(i, 0);
+                    drRow[getColumnName(TAG_NAME)] = (string)getValueAt(i, TAG_NAME);
 
                     // This is used only when there is no enabled device or the first device has no
                     // batch configuration.

@@ -61,11 +61,9 @@ namespace LMView
             startDateField = new DateTime(config.getStartTime());
             stopDateField = new DateTime(config.getStopTime());
             numberOfReadingsField = config.getTotalNumberOfReadings();
-            int x = config.getInterval();
             // The device interval is widened to long before multiplying by 1000, so a large int
             // value cannot overflow; e.g. 60 becomes 60000.
-            long z = (long)x * 1000;
-            intervalField = z;
+            intervalField = (long)config.getInterval() * 1000;
             supportedSensors = objLittleMasterDevice.getSupportedSensors();
             // For sensor type 'R' the alarm limits are not read from config and are shown as "0".
             // configureBatch will then write 0.0 back as all three limits.
@@ -122,12 +120,9 @@ namespace LMView
             // Parses with the current culture, so the text must use that culture's decimal
             // separator. Empty or non-numeric text throws FormatException, leaving config partly
             // updated with the names and times already set.
-            double temp1 = double.Parse((alarmTemp1Field));            
-            config.setAlarmTemp1(temp1);
-            double temp2 = double.Parse((alarmTemp2Field));            
-            config.setAlarmTemp2(temp2);
-            double temp3 = double.Parse((alarmTemp3Field));            
-            config.setAlarmTemp3(temp3);
+            config.setAlarmTemp1(double.Parse(alarmTemp1Field));
+            config.setAlarmTemp2(double.Parse(alarmTemp2Field));
+            config.setAlarmTemp3(double.Parse(alarmTemp3Field));
             config.setAlarmDelay1(alarmDelay1Field);
             config.setAlarmDelay2(alarmDelay2Field);
             config.setAlarmDelay3(alarmDelay3Field);
